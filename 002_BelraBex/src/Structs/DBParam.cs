@@ -1,0 +1,11 @@
+using System.Data;
+
+namespace BelraBex.Structs
+{
+	public struct DBParam
+	{
+		public string Name;
+		public DbType DBType;
+		public object Value;
+	}
+}

@@ -1,0 +1,57 @@
+using System;
+using System.Globalization;
+using System.Linq;
+using TorteBex.POS_And_Stock;
+using TorteBex.ReportConverter;
+
+namespace Example
+{
+    //one command a job: mono Example.exe COMMAND ARGUMENTS
+    class Program
+    {
+        static int Main(string[] pArgs)
+        {
+            if (pArgs.Length == 0)
+            {
+                Console.WriteLine("usage: covers FROM TO | products [--not-active] [--by-product] [--category ID] [--subcategory ID]");
+                return 1;
+            }
+            switch (pArgs[0])
+            {
+                case "covers":
+                    printReport(new Covers().CoversReport(parseDate(pArgs[1]), parseDate(pArgs[2])));
+                    break;
+                case "products":
+                    printReport(new ProductList().ProductListReport(pArgs.Contains("--not-active"), pArgs.Contains("--by-product"), getOption(pArgs, "--category"), getOption(pArgs, "--subcategory")));
+                    break;
+                default:
+                    Console.WriteLine("unknown command " + pArgs[0]);
+                    return 1;
+            }
+            return 0;
+        }
+
+        static DateTime parseDate(string pText)
+        {
+            return DateTime.ParseExact(pText, "yyyy-MM-dd", CultureInfo.InvariantCulture);
+        }
+
+        static int getOption(string[] pArgs, string pName)
+        {
+            int lIndex = Array.IndexOf(pArgs, pName);
+            return lIndex >= 0 ? int.Parse(pArgs[lIndex + 1]) : -1;
+        }
+
+        //title, subtitles, descriptions, the period unless there is none, then the rows' cells separated by tabs
+        static void printReport(Report pReport)
+        {
+            Console.WriteLine(pReport.Title);
+            foreach (string lLine in pReport.SubTitles.Concat(pReport.Descriptions))
+                Console.WriteLine(lLine);
+            if (!pReport.NoPeriod)
+                Console.WriteLine("Period: " + pReport.StartDate.ToString("yyyy-MM-dd") + " to " + pReport.EndDate.ToString("yyyy-MM-dd"));
+            foreach (string[] lRow in pReport.Rows)
+                Console.WriteLine(string.Join("\t", lRow));
+        }
+    }
+}

@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using System.Linq;
 using TorteBex.POS_And_Stock;
+using TorteBex.Revenue;
 using TorteBex.ReportConverter;
 
 namespace Example
@@ -13,7 +14,8 @@ namespace Example
         {
             if (pArgs.Length == 0)
             {
-                Console.WriteLine("usage: covers FROM TO | products [--not-active] [--by-product] [--category ID] [--subcategory ID]");
+                Console.WriteLine("usage: covers FROM TO | products [--not-active] [--by-product] [--category ID] [--subcategory ID] | dayends"
+                    + " | revenue RECONID [--comp] [--ghost] [--hourly] [--vat-incl] [--packages-only] [--split-gl] [--bl]");
                 return 1;
             }
             switch (pArgs[0])
@@ -24,11 +26,36 @@ namespace Example
                 case "products":
                     printReport(new ProductList().ProductListReport(pArgs.Contains("--not-active"), pArgs.Contains("--by-product"), getOption(pArgs, "--category"), getOption(pArgs, "--subcategory")));
                     break;
+                case "dayends":
+                    foreach (DailyRevenueVSBudget.DayEndDetails lDayEnd in new DailyRevenueVSBudget().LoadDayEnds())
+                        Console.WriteLine(lDayEnd.Description);
+                    break;
+                case "revenue":
+                    printRevenue(pArgs);
+                    break;
                 default:
                     Console.WriteLine("unknown command " + pArgs[0]);
                     return 1;
             }
             return 0;
+        }
+
+        static void printRevenue(string[] pArgs)
+        {
+            DailyRevenueVSBudget.DailyRevenueDetails lDetails = new DailyRevenueVSBudget.DailyRevenueDetails();
+            lDetails.ReconID = int.Parse(pArgs[1]);
+            lDetails.IncludeComp = pArgs.Contains("--comp");
+            lDetails.IncludeGhost = pArgs.Contains("--ghost");
+            lDetails.IncludeHourly = pArgs.Contains("--hourly");
+            lDetails.VatIncl = pArgs.Contains("--vat-incl");
+            lDetails.PackagesOnly = pArgs.Contains("--packages-only");
+            lDetails.SplitGL = pArgs.Contains("--split-gl");
+            lDetails.checkBoxBL = pArgs.Contains("--bl");
+            Report lReport = new DailyRevenueVSBudget().printRevenueVSBudget(lDetails);
+            if (lReport == null)
+                Console.WriteLine("Day-end " + lDetails.ReconID + " has no previous day-end.");
+            else
+                printReport(lReport);
         }
 
         static DateTime parseDate(string pText)

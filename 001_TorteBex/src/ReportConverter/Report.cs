@@ -1,3 +1,5 @@
+//the revenue reports name the report without a using of their own
+global using TorteBex.ReportConverter;
 using System;
 using System.Collections.Generic;
 

@@ -1,6 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using BelraBex;
+using Newtonsoft.Json.Linq;
 using TorteBex.POS_And_Stock;
 using TorteBex.ReportConverter;
 
@@ -13,7 +16,7 @@ namespace Example
         {
             if (pArgs.Length == 0)
             {
-                Console.WriteLine("usage: covers FROM TO | products [--not-active] [--by-product] [--category ID] [--subcategory ID]");
+                Console.WriteLine("usage: covers FROM TO | products [--not-active] [--by-product] [--category ID] [--subcategory ID] | taxinvoices START_EXPORT_ID EXPORT_ID [--detailed] [--post] [--account ID]");
                 return 1;
             }
             switch (pArgs[0])
@@ -23,6 +26,9 @@ namespace Example
                     break;
                 case "products":
                     printReport(new ProductList().ProductListReport(pArgs.Contains("--not-active"), pArgs.Contains("--by-product"), getOption(pArgs, "--category"), getOption(pArgs, "--subcategory")));
+                    break;
+                case "taxinvoices":
+                    printTaxInvoices(pArgs);
                     break;
                 default:
                     Console.WriteLine("unknown command " + pArgs[0]);
@@ -52,6 +58,16 @@ namespace Example
                 Console.WriteLine("Period: " + pReport.StartDate.ToString("yyyy-MM-dd") + " to " + pReport.EndDate.ToString("yyyy-MM-dd"));
             foreach (string[] lRow in pReport.Rows)
                 Console.WriteLine(string.Join("\t", lRow));
+        }
+
+        //builds (or posts) the invoices of the export range, then prints the result, the message and the invoices as json
+        static void printTaxInvoices(string[] pArgs)
+        {
+            List<JObject> lInvoices = null;
+            bool lResult = GarletorAccountingExports.TaxInvoices(pArgs.Contains("--post"), ref lInvoices, pArgs.Contains("--detailed"), int.Parse(pArgs[1]), int.Parse(pArgs[2]), out string lMessage, getOption(pArgs, "--account"));
+            Console.WriteLine("Result: " + lResult);
+            Console.WriteLine("Message: " + lMessage);
+            Console.WriteLine(new JArray(lInvoices).ToString());
         }
     }
 }

@@ -108,16 +108,17 @@ namespace BelraBex
 				}
 				return true;
 			}
-			catch (WebException ex)
+			catch (Exception ex)
 			{
-				//the answer's message where there is an answer
-				if (ex.Response == null)
+				//the answer's message where there is an answer, else the exception's
+				WebResponse lAnswer = (ex as WebException)?.Response;
+				if (lAnswer == null)
 				{
 					pResponse = ex.Message;
 				}
 				else
 				{
-					using (StreamReader lReader = new StreamReader(ex.Response.GetResponseStream()))
+					using (StreamReader lReader = new StreamReader(lAnswer.GetResponseStream()))
 					{
 						pResponse = lReader.ReadToEnd();
 					}

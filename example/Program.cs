@@ -1,6 +1,13 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Linq;
+using BelraBex;
+using BelraBex.Structs;
+using Enums;
+using Newtonsoft.Json;
+using SPMS2CRS;
 using TorteBex.POS_And_Stock;
 using TorteBex.ReportConverter;
 
@@ -13,7 +20,7 @@ namespace Example
         {
             if (pArgs.Length == 0)
             {
-                Console.WriteLine("usage: covers FROM TO | products [--not-active] [--by-product] [--category ID] [--subcategory ID]");
+                Console.WriteLine("usage: covers FROM TO | products [--not-active] [--by-product] [--category ID] [--subcategory ID] | summary FILE.json RECONID DayEnd|CloseAndPost | postinglines FILE.json RECONID DayEnd|CloseAndPost");
                 return 1;
             }
             switch (pArgs[0])
@@ -23,6 +30,12 @@ namespace Example
                     break;
                 case "products":
                     printReport(new ProductList().ProductListReport(pArgs.Contains("--not-active"), pArgs.Contains("--by-product"), getOption(pArgs, "--category"), getOption(pArgs, "--subcategory")));
+                    break;
+                case "summary":
+                    printSummary(DayEndAnalysisClass.AccountingSummaryExportPrintReport(readExport(pArgs[1]), int.Parse(pArgs[2]), parseType(pArgs[3])));
+                    break;
+                case "postinglines":
+                    printLines(GarletorAccountingExports.DoSummaryTotals(readExport(pArgs[1]), parseType(pArgs[3]), int.Parse(pArgs[2])));
                     break;
                 default:
                     Console.WriteLine("unknown command " + pArgs[0]);
@@ -40,6 +53,50 @@ namespace Example
         {
             int lIndex = Array.IndexOf(pArgs, pName);
             return lIndex >= 0 ? int.Parse(pArgs[lIndex + 1]) : -1;
+        }
+
+        //the day-end's transactions, balances and supplier invoices as the calling program fills them
+        static AccountingExportStruct readExport(string pPath)
+        {
+            return JsonConvert.DeserializeObject<AccountingExportStruct>(File.ReadAllText(pPath));
+        }
+
+        static ReportAccountingType parseType(string pText)
+        {
+            return (ReportAccountingType)Enum.Parse(typeof(ReportAccountingType), pText);
+        }
+
+        static string formatAmount(decimal pAmount)
+        {
+            return pAmount.ToString("0.00", CultureInfo.InvariantCulture);
+        }
+
+        //the labels, then each row's cells separated by tabs, bold rows marked with a leading *
+        static void printSummary(AccountingSummaryExportModel pSummary)
+        {
+            Console.WriteLine("Close no: " + pSummary.Labels.CloseNoLabel + "\tClose date: " + pSummary.Labels.CloseDateLabel
+                + "\tOpening balance: " + pSummary.Labels.OpenBalanceLabel + "\tClosing balance: " + pSummary.Labels.CloseBalanceLabel);
+            foreach (DayEndAnalysisClass.AccountingSummaryExportRow lRow in pSummary.Rows)
+                Console.WriteLine((lRow.FontBold ? "*" : "") + string.Join("\t", lRow.Debtor, lRow.GLCode, lRow.GLDescription, lRow.Folio, lRow.EffectiveDate, lRow.BankDate,
+                    lRow.CaptureDate, lRow.ExclTax, lRow.Tax, lRow.InclTax, lRow.TaxPercentage, lRow.TotalCredit));
+        }
+
+        //each line's fields separated by tabs: its flags by name, its transactions by id, dates where set
+        static void printLines(List<AccountingLineItem> pLines)
+        {
+            foreach (AccountingLineItem lLine in pLines)
+            {
+                string[] lFlags = new[] { lLine.IsWriteOff ? "WriteOff" : "", lLine.IsRefund ? "Refund" : "", lLine.IsReturns ? "Returns" : "", lLine.IsCreditNote ? "CreditNote" : "",
+                    lLine.IsPayment ? "Payment" : "", lLine.IsDepositPayment ? "DepositPayment" : "", lLine.IsPaymentMade ? "PaymentMade" : "", lLine.IsAllocation ? "Allocation" : "" };
+                Console.WriteLine(string.Join("\t", lLine.GLCode, lLine.GLDescription, lLine.Debtor, formatAmount(lLine.Amount), formatAmount(lLine.AmountExl), formatAmount(lLine.TaxAmount),
+                    lLine.TaxPerc.ToString(CultureInfo.InvariantCulture), lLine.TaxID, lLine.ExpenseTypeID, string.Join(",", lFlags.Where(F => F != "")),
+                    string.Join(",", lLine.TransIds), formatDate(lLine.EffectiveDate), formatDate(lLine.DateCreated)));
+            }
+        }
+
+        static string formatDate(DateTime pDate)
+        {
+            return pDate == DateTime.MinValue ? "" : pDate.ToString("yyyy-MM-dd HH:mm");
         }
 
         //title, subtitles, descriptions, the period unless there is none, then the rows' cells separated by tabs

@@ -509,7 +509,7 @@ namespace BelraBex
 				if (AccountingType != Enums.ReportAccountingType.CloseAndPost)
 				{
 					lUserGLCodes = new List<string>();
-					Structs.AccountingLineItem creditNote = new SPMS2CRS.Structs.AccountingLineItem();
+					Structs.AccountingLineItem creditNote = new Structs.AccountingLineItem();
 					creditNote.TransIds = new List<int>();
 
 					if (ReportData.Transactions != null && ReportData.Transactions.Count > 0)

@@ -1,6 +1,6 @@
 using System;
 using Enums;
-using Structs;
+using BelraBex.Structs;
 using Utils = SBase.Utils;
 using System.Collections.Generic;
 using System.Linq;

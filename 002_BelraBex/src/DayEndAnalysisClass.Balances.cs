@@ -118,12 +118,11 @@ namespace BelraBex
 			return GarletorAccountingExports.getBalances(lBalance, out pTotal, out pTaxAmount, out List<int> lTransIds);
 		}
 
-		//deposits
+		//deposits, summed over all taxes by the posting lines' helper
 		static bool getBalances(string pGLCode, AccountingExportStruct pData, ReportAccountingType pAccountingType, int pReconID, out decimal pTotal, bool pIsDeposit, bool pAllTaxes)
 		{
 			BalanceStruct lBalance = newBalance(pGLCode, new KeyValuePair<int, double>(0, 0), pData, pAccountingType, pReconID);
 			lBalance.IsDeposit = pIsDeposit;
-			lBalance.AllTaxes = pAllTaxes;
 			return GarletorAccountingExports.getBalances(lBalance, out pTotal, out List<int> lTransIds);
 		}
 

@@ -59,6 +59,8 @@ namespace BelraBex
 	public static class GarletorCache
 	{
 		static GarletorVenueInfo mActiveVenue;
+		static IList<SdhProductType> mProductTypes;
+		static List<SdhLevy> mLevies;
 
 		#region Venue
 		//the venue of the VenueID setting, loaded once
@@ -148,12 +150,15 @@ namespace BelraBex
 			return (Utils.SQLObjectGetDecimal(lRow[0]).ToString("0.##") + " " + Utils.SQLObjectGetString(lRow[1])).Trim();
 		}
 
+		//loaded once
 		public static IList<SdhProductType> ProductTypes
 		{
 			get
 			{
-				return GetDataTable(GetDataSet("SELECT IsConference, IsConferenceRoom FROM GarletorProductTypes")).Rows.Cast<DataRow>()
-					.Select(R => new SdhProductType { IsConference = Utils.SQLGetObjectBoolean(R[0]), IsConferenceRoom = Utils.SQLGetObjectBoolean(R[1]) }).ToList();
+				if (mProductTypes == null)
+					mProductTypes = GetDataTable(GetDataSet("SELECT IsConference, IsConferenceRoom FROM GarletorProductTypes")).Rows.Cast<DataRow>()
+						.Select(R => new SdhProductType { IsConference = Utils.SQLGetObjectBoolean(R[0]), IsConferenceRoom = Utils.SQLGetObjectBoolean(R[1]) }).ToList();
+				return mProductTypes;
 			}
 		}
 
@@ -166,12 +171,15 @@ namespace BelraBex
 		#endregion
 
 		#region Levies and expense types
+		//loaded once
 		public static List<SdhLevy> Levies
 		{
 			get
 			{
-				return GetDataTable(GetDataSet("SELECT LevyID, Name FROM GarletorLevies ORDER BY LevyID")).Rows.Cast<DataRow>()
-					.Select(R => new SdhLevy { mLevyID = Utils.SQLObjectGetId(R[0]), mName = Utils.SQLObjectGetString(R[1]) }).ToList();
+				if (mLevies == null)
+					mLevies = GetDataTable(GetDataSet("SELECT LevyID, Name FROM GarletorLevies ORDER BY LevyID")).Rows.Cast<DataRow>()
+						.Select(R => new SdhLevy { mLevyID = Utils.SQLObjectGetId(R[0]), mName = Utils.SQLObjectGetString(R[1]) }).ToList();
+				return mLevies;
 			}
 		}
 

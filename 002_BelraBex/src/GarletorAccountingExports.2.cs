@@ -721,6 +721,7 @@ namespace BelraBex
                                                         AmountExl = lvTransTotal - lvTransTax,
                                                         TaxAmount = lvTransTax,
                                                         TaxPerc = lvTaxIDs[T].Value,
+                                                        TaxID = lvTaxIDs[T].Key,
                                                         IsPaymentMade = true,
                                                         IsPayment = true
                                                     });
@@ -805,6 +806,7 @@ namespace BelraBex
                                                         AmountExl = lvTransTotal - lvTransTax,
                                                         TaxAmount = lvTransTax,
                                                         TaxPerc = lvTaxIDs[T].Value,
+                                                        TaxID = lvTaxIDs[T].Key,
                                                         IsPaymentMade = true,
                                                         IsPayment = true
                                                     });
@@ -939,6 +941,7 @@ namespace BelraBex
             catch (Exception ex)
             {
                 Utils.WriteLog(ex, Utils.LogType.Exception);
+                throw;
             }
 
             return lvLines;

@@ -304,6 +304,7 @@ namespace BelraBex
                             }
 
                             jInvoice["CustomerId"] = intControlID;
+                            jInvoice["CustomerGuid"] = sMappingsGuidControlID;
 
                             var intID = db.SQLGetId(r, 5);
 

@@ -52,6 +52,8 @@ namespace SqlServerStandIn
 			lSql = replaceCasts(lSql);
 			lSql = replaceTops(lSql);
 			lSql = Regex.Replace(lSql, @"\bISNULL\s*\(", "IFNULL(", IC);
+			// CONVERT(DATE, x): the day of the date
+			lSql = Regex.Replace(lSql, @"\bCONVERT\s*\(\s*DATE\s*,", "DATE(", IC);
 			lSql = replaceStringPlus(lSql);
 			// schema: money as real so that sums and quotients stay fractional, identity keys
 			lSql = Regex.Replace(lSql, @"\bDECIMAL\s*\(\s*\d+\s*,\s*\d+\s*\)", "REAL", IC);

@@ -88,6 +88,13 @@ namespace Garletor.Tests
             Assert.Equal(new[] { "4000 115.00 15.00 []", "1000 230.00 30.00 []", "1200 11.50 1.50 []", "4000 -23.00 -3.00 R []", "5000 23.00 3.00 []", "1000 (Credit Note) 46.00 6.00 CN [6]",
                 "8410 -100.00 0.00 P D [8]", "8400 -200.00 0.00 P [7]", "8500 -50.00 0.00 P M [9]" }, lines(dayData(), DayEnd));
         }
+
+        [Fact]
+        public void DoSummaryTotals_AFailureIsThrown_NotAPartialList()
+        {
+            //a transaction without a gl code
+            Assert.Throws<NullReferenceException>(() => lines(data(sale(1, "1000", 115), sale(2, null, 23)), CloseAndPost));
+        }
         #endregion
 
         #region Sales, levies, returns

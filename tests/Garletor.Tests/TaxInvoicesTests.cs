@@ -27,7 +27,7 @@ namespace Garletor.Tests
                 "INSERT INTO GarletorProducts(ProductID,Name,ProductTypeID) VALUES (1,'Burger',1),(2,'Wine',1)",
                 "INSERT INTO GarletorExpenseTypes VALUES (5,0)",
                 "INSERT INTO GarletorGLCodes VALUES (1,'1000','Food sales',1,NULL,NULL,NULL),(1,'2000','Accommodation',NULL,5,NULL,NULL)",
-                "INSERT INTO GarletorPastelMappings(Pastel_InternalID,AccountID,ProductID,ExpenseTypeID,TaxID,InternalCode) VALUES (77,1,NULL,NULL,NULL,NULL),(55,NULL,1,NULL,NULL,NULL),(66,NULL,NULL,5,NULL,NULL),(3,NULL,NULL,NULL,1,'VAT15')",
+                "INSERT INTO GarletorPastelMappings(Pastel_InternalID,InternalGuid,AccountID,ProductID,ExpenseTypeID,TaxID,InternalCode) VALUES (77,'11111111-1111-1111-1111-111111111111',1,NULL,NULL,NULL,NULL),(55,NULL,NULL,1,NULL,NULL,NULL),(66,NULL,NULL,NULL,5,NULL,NULL),(3,NULL,NULL,NULL,NULL,1,'VAT15')",
                 "INSERT INTO GarletorAccountingCloses(Report,AccountingSystem,CloseDate) VALUES (1,1,'2026-11-30 00:00:00')",
                 "INSERT INTO SdTransactions(TransactionID,ProductID,ExpenseTypeID,PaymentTypeID,Amount,Tax1,UnitPrice,Tax1Perc,Tax1_TaxID,TaxTypeID,Quantity,DateCreated,DateEffective,BankDate) VALUES "
                     + "(1,1,NULL,NULL,115,15,115,15,1,1,1,'2026-12-01 12:00:00','2026-12-01 12:00:00',NULL),(2,1,NULL,NULL,115,15,115,15,1,1,1,'2026-12-01 13:00:00','2026-12-01 13:00:00',NULL),"
@@ -105,6 +105,7 @@ namespace Garletor.Tests
             Assert.Equal("10 / Conference", (string)lInvoice["Reference"]);
             Assert.Equal(new DateTime(2026, 12, 1), (DateTime)lInvoice["Date"]);
             Assert.Equal(77, (int)lInvoice["CustomerId"]);
+            Assert.Equal(new Guid("11111111-1111-1111-1111-111111111111"), (Guid)lInvoice["CustomerGuid"]);
             Assert.Equal("Acme Ltd", (string)lInvoice["Debtor"]);
             Assert.Equal(new[] { "Accommodation 1 1150.00 1000.00 150.00", "Food sales 2 230.00 200.00 30.00" }, lines(lInvoice));
             JToken lLine = lInvoice["Lines"].Single(L => (string)L["Code"] == "1000");

@@ -73,7 +73,7 @@ namespace TorteBex.POS_And_Stock
                 "OR ((T.POSTerminalIDs IS NULL) AND (T.TerminalID IS NOT NULL) AND (T.TerminalID IN(SELECT TerminalNo FROM SdPOSTerminals))) " +
                 "OR ((T.POSTerminalIDs IS NULL) AND (T.TerminalID IS NULL) AND (P.Open_POSTerminalID IN(SELECT TerminalNo FROM SdPOSTerminals)))) " +
                 "GROUP BY P.PosTabID, P.Name, P.Open_POSTerminalID, P.UserID, P.DateCreated, P.Covers " +
-                "ORDER BY RevenueCentre, Terminal, UserName";
+                "ORDER BY CONVERT(DATE, P.DateCreated), RevenueCentre, Terminal, UserName";
 
                 List<BelraBex.Structs.DBParam> lQueryParamsList = new List<BelraBex.Structs.DBParam>();
                 BelraBex.Structs.DBParam lQueryParams;
@@ -120,8 +120,8 @@ namespace TorteBex.POS_And_Stock
                     this.mExcelView.setCellValue(this.mRow, this.mCol, Utils.SQLObjectGetDecimal(dr[4]).ToString());
                     _Total = _Total + Utils.SQLObjectGetDecimal(dr[4]);
                     _TotalFinal = _TotalFinal + Utils.SQLObjectGetDecimal(dr[4]);
-                    if (Utils.SQLObjectGetDecimal(dr[4]) > 0 && Utils.SQLObjectGetId(dr[3]) > 0)
-                        _TotalCash += (Utils.SQLObjectGetDecimal(dr[4]) / Utils.SQLObjectGetId(dr[3]));
+                    if (_TotalCovers > 0)
+                        _TotalCash = _Total / _TotalCovers;
                     this.mCol++;
                     this.mExcelView.setCellValue(this.mRow, this.mCol, Utils.SQLObjectGetDecimal(dr[5]).ToString());
                     mTotalT1Amount = mTotalT1Amount + Utils.SQLObjectGetDecimal(dr[5]);
@@ -160,7 +160,8 @@ namespace TorteBex.POS_And_Stock
                             this.mExcelView.setRowFontBold(this.mRow);
                             this.mRow++;
 
-                            mTotalCashFinal += _TotalCash;
+                            if (_TotalCoversFinal > 0)
+                                mTotalCashFinal = _TotalFinal / _TotalCoversFinal;
                             _Total = _TotalCash = mTotalT1Amount = mTotalT2Amount = mTotalPayments = 0.00M;
                             _TotalCovers = _Cnt = 0;
                             _TotalCash = 0.0M;
@@ -181,7 +182,8 @@ namespace TorteBex.POS_And_Stock
                         this.mExcelView.setRowFontBold(this.mRow);
                         this.mRow++;
 
-                        mTotalCashFinal += _TotalCash;
+                        if (_TotalCoversFinal > 0)
+                            mTotalCashFinal = _TotalFinal / _TotalCoversFinal;
                         _Total = _TotalCash = mTotalT1Amount = mTotalT2Amount = mTotalPayments = 0.00M;
                         _TotalCovers = 0;
 

@@ -119,7 +119,7 @@ namespace TorteBex.Revenue
                         DBType = DbType.DateTime,
                         Value = (object)new DateTime(selectedDayEnd.CloseDate.Year, selectedDayEnd.CloseDate.Month, 1)
                     });
-                    DataTable dataSetTable1 = HelperClass.GetDataSetTable(HelperClass.GetDataSet2("SELECT TOP 1 SalesReconID FROM SdSalesRecon WHERE SalesReconDate >= @StartDate", intParams));
+                    DataTable dataSetTable1 = HelperClass.GetDataSetTable(HelperClass.GetDataSet2("SELECT TOP 1 SalesReconID FROM SdSalesRecon WHERE SalesReconDate >= @StartDate ORDER BY SalesReconDate", intParams));
                     int num1 = selectedDayEnd.ReconID;
                     if (dataSetTable1.Rows.Count > 0)
                         num1 = Convert.ToInt32(dataSetTable1.Rows[0].ItemArray[0]);
@@ -162,7 +162,7 @@ namespace TorteBex.Revenue
                         DBType = DbType.DateTime,
                         Value = (object)new DateTime(selectedDayEnd.CloseDate.Year, 1, 1)
                     });
-                    DataTable dataSetTable2 = HelperClass.GetDataSetTable(HelperClass.GetDataSet2("SELECT TOP 1 SalesReconID FROM SdSalesRecon WHERE SalesReconDate >= @StartDate", intParams));
+                    DataTable dataSetTable2 = HelperClass.GetDataSetTable(HelperClass.GetDataSet2("SELECT TOP 1 SalesReconID FROM SdSalesRecon WHERE SalesReconDate >= @StartDate ORDER BY SalesReconDate", intParams));
                     int num2 = selectedDayEnd.ReconID;
                     if (dataSetTable2.Rows.Count > 0)
                         num2 = Convert.ToInt32(dataSetTable2.Rows[0].ItemArray[0]);
@@ -352,7 +352,7 @@ namespace TorteBex.Revenue
                                                 DBType = DbType.DateTime,
                                                 Value = (object)new DateTime(selectedDayEnd.CloseDate.Year, selectedDayEnd.CloseDate.Month, 1)
                                             });
-                                            DataTable dataSetTable3 = HelperClass.GetDataSetTable(HelperClass.GetDataSet2("SELECT TOP 1 SalesReconID FROM SdSalesRecon WHERE SalesReconDate >= @StartDate", dbParamList));
+                                            DataTable dataSetTable3 = HelperClass.GetDataSetTable(HelperClass.GetDataSet2("SELECT TOP 1 SalesReconID FROM SdSalesRecon WHERE SalesReconDate >= @StartDate ORDER BY SalesReconDate", dbParamList));
                                             int num5 = selectedDayEnd.ReconID;
                                             if (dataSetTable3.Rows.Count > 0)
                                                 num5 = Convert.ToInt32(dataSetTable3.Rows[0].ItemArray[0]);
@@ -396,7 +396,7 @@ namespace TorteBex.Revenue
                                                 DBType = DbType.DateTime,
                                                 Value = (object)new DateTime(selectedDayEnd.CloseDate.Year, 1, 1)
                                             });
-                                            DataTable dataSetTable4 = HelperClass.GetDataSetTable(HelperClass.GetDataSet2("SELECT TOP 1 SalesReconID FROM SdSalesRecon WHERE SalesReconDate >= @StartDate", dbParamList));
+                                            DataTable dataSetTable4 = HelperClass.GetDataSetTable(HelperClass.GetDataSet2("SELECT TOP 1 SalesReconID FROM SdSalesRecon WHERE SalesReconDate >= @StartDate ORDER BY SalesReconDate", dbParamList));
                                             int num6 = selectedDayEnd.ReconID;
                                             if (dataSetTable4.Rows.Count > 0)
                                                 num6 = Convert.ToInt32(dataSetTable4.Rows[0].ItemArray[0]);
@@ -510,7 +510,7 @@ namespace TorteBex.Revenue
                                         DBType = DbType.DateTime,
                                         Value = (object)new DateTime(selectedDayEnd.CloseDate.Year, selectedDayEnd.CloseDate.Month, 1)
                                     });
-                                    DataTable dataSetTable3 = HelperClass.GetDataSetTable(HelperClass.GetDataSet2("SELECT TOP 1 SalesReconID FROM SdSalesRecon WHERE SalesReconDate >= @StartDate", dbParamList));
+                                    DataTable dataSetTable3 = HelperClass.GetDataSetTable(HelperClass.GetDataSet2("SELECT TOP 1 SalesReconID FROM SdSalesRecon WHERE SalesReconDate >= @StartDate ORDER BY SalesReconDate", dbParamList));
                                     int num5 = selectedDayEnd.ReconID;
                                     if (dataSetTable3.Rows.Count > 0)
                                         num5 = Convert.ToInt32(dataSetTable3.Rows[0].ItemArray[0]);
@@ -542,7 +542,7 @@ namespace TorteBex.Revenue
                                         DBType = DbType.DateTime,
                                         Value = (object)new DateTime(selectedDayEnd.CloseDate.Year, 1, 1)
                                     });
-                                    DataTable dataSetTable4 = HelperClass.GetDataSetTable(HelperClass.GetDataSet2("SELECT TOP 1 SalesReconID FROM SdSalesRecon WHERE SalesReconDate >= @StartDate", dbParamList));
+                                    DataTable dataSetTable4 = HelperClass.GetDataSetTable(HelperClass.GetDataSet2("SELECT TOP 1 SalesReconID FROM SdSalesRecon WHERE SalesReconDate >= @StartDate ORDER BY SalesReconDate", dbParamList));
                                     int num6 = selectedDayEnd.ReconID;
                                     if (dataSetTable4.Rows.Count > 0)
                                         num6 = Convert.ToInt32(dataSetTable4.Rows[0].ItemArray[0]);
@@ -705,7 +705,7 @@ namespace TorteBex.Revenue
                             DBType = DbType.DateTime,
                             Value = (object)new DateTime(selectedDayEnd.CloseDate.Year, selectedDayEnd.CloseDate.Month, 1)
                         });
-                        DataTable dataSetTable7 = HelperClass.GetDataSetTable(HelperClass.GetDataSet2("SELECT TOP 1 SalesReconID FROM SdSalesRecon WHERE SalesReconDate >= @StartDate", coverParams));
+                        DataTable dataSetTable7 = HelperClass.GetDataSetTable(HelperClass.GetDataSet2("SELECT TOP 1 SalesReconID FROM SdSalesRecon WHERE SalesReconDate >= @StartDate ORDER BY SalesReconDate", coverParams));
                         int num18 = selectedDayEnd.ReconID;
                         if (dataSetTable7.Rows.Count > 0)
                             num18 = Convert.ToInt32(dataSetTable7.Rows[0].ItemArray[0]);
@@ -744,7 +744,7 @@ namespace TorteBex.Revenue
                             DBType = DbType.DateTime,
                             Value = (object)new DateTime(selectedDayEnd.CloseDate.Year, 1, 1)
                         });
-                        DataTable dataSetTable8 = HelperClass.GetDataSetTable(HelperClass.GetDataSet2("SELECT TOP 1 SalesReconID FROM SdSalesRecon WHERE SalesReconDate >= @StartDate", coverParams));
+                        DataTable dataSetTable8 = HelperClass.GetDataSetTable(HelperClass.GetDataSet2("SELECT TOP 1 SalesReconID FROM SdSalesRecon WHERE SalesReconDate >= @StartDate ORDER BY SalesReconDate", coverParams));
                         int num19 = selectedDayEnd.ReconID;
                         if (dataSetTable8.Rows.Count > 0)
                             num19 = Convert.ToInt32(dataSetTable8.Rows[0].ItemArray[0]);
@@ -1167,17 +1167,17 @@ namespace TorteBex.Revenue
                             this.mExcelView.setRowFontBold(this.mRow);
                             this.mExcelView.setCellValue(this.mRow, 1, (object)"Other Debtor Revenue");
                             this.mExcelView.setCellColor(this.mRow, 1, Color.FromArgb(207, 236, 236));
-                            decimal num2f1 = (decimal)Utils.SQLGetObjectZeroId(dataSets[0].Tables[0].Rows[0][31]);
+                            decimal num2f1 = Utils.SQLObjectGetDecimal(dataSets[0].Tables[0].Rows[0][31]);
                             num1b += num2f1;
                             this.mExcelView.setCellFormat(this.mRow, 2, this.mExcelView.getCurrencyFormat());
                             this.mExcelView.setCellValue(this.mRow, 2, (object)num2f1);
                             this.mExcelView.setCellColor(this.mRow, 2, Color.FromArgb(207, 236, 236));
-                            decimal num3f1 = (decimal)Utils.SQLGetObjectZeroId(dataSets[1].Tables[0].Rows[0][31]);
+                            decimal num3f1 = Utils.SQLObjectGetDecimal(dataSets[1].Tables[0].Rows[0][31]);
                             num2b += num3f1;
                             this.mExcelView.setCellFormat(this.mRow, 3, this.mExcelView.getCurrencyFormat());
                             this.mExcelView.setCellValue(this.mRow, 3, (object)num3f1);
                             this.mExcelView.setCellColor(this.mRow, 3, Color.FromArgb(207, 236, 236));
-                            decimal num4f1 = (decimal)Utils.SQLGetObjectZeroId(dataSets[2].Tables[0].Rows[0][31]);
+                            decimal num4f1 = Utils.SQLObjectGetDecimal(dataSets[2].Tables[0].Rows[0][31]);
                             num3b += num4f1;
                             this.mExcelView.setCellFormat(this.mRow, 4, this.mExcelView.getCurrencyFormat());
                             this.mExcelView.setCellValue(this.mRow, 4, (object)num4f1);

@@ -188,7 +188,7 @@ namespace BelraBex
                 else
                 {
                     sSQL += ",T.UnitPrice," + (pIsDetailedReport ? "(T.UnitPrice*T.Quantity)" : "sum(T.UnitPrice*T.Quantity)")
-                        + ",(T.UnitPrice-T.Tax1)," + (pIsDetailedReport ? "((T.UnitPrice*T.Quantity)-T.Tax1),T.Tax1" : "(sum(T.UnitPrice*T.Quantity)-sum(T.Tax1)),sum(T.Tax1)");
+                        + ",(T.UnitPrice-ISNULL(" + (pIsDetailedReport ? "T.Tax1/NULLIF(T.Quantity,0)" : "sum(T.Tax1)/NULLIF(sum(T.Quantity),0)") + ",T.Tax1))," + (pIsDetailedReport ? "((T.UnitPrice*T.Quantity)-T.Tax1),T.Tax1" : "(sum(T.UnitPrice*T.Quantity)-sum(T.Tax1)),sum(T.Tax1)");
                 }
 
                 if (!pIsDetailedReport)

@@ -167,6 +167,8 @@ namespace Garletor.Tests
             Assert.Equal("Cash Sales", (string)invoice(lInvoices, "12")["Debtor"]);
             JToken lLine = invoice(lInvoices, "12")["Lines"].Single();
             Assert.Equal(new[] { "Undefined", "Undefined" }, new[] { (string)lLine["Description"], (string)lLine["Code"] });
+            //two at 57.50 with 15.00 tax in all
+            Assert.Equal(50m, (decimal)lLine["UnitPriceExclusive"]);
         }
 
         [Fact]

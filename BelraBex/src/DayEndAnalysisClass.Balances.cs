@@ -71,12 +71,12 @@ namespace BelraBex
 
 		static bool isSales(AccountingTransStruct pTran, int pReconID, ReportAccountingType pAccountingType)
 		{
-			return GarletorAccountingExports.isSalesRule(pTran, pAccountingType, pReconID);
+			return GarletorAccountingExports.isSales(pTran, pAccountingType, pReconID);
 		}
 
 		static bool isExpense(AccountingTransStruct pTran, AccountingExportStruct pData, ReportAccountingType pAccountingType, int pReconID)
 		{
-			return GarletorAccountingExports.isExpenseRule(pTran, pAccountingType, pReconID);
+			return GarletorAccountingExports.isExpense(pTran, pAccountingType, pReconID);
 		}
 		#endregion
 

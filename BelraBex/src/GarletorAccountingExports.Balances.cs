@@ -13,17 +13,6 @@ namespace BelraBex
 			return pDate == DateTime.MinValue;
 		}
 
-		//the sales and expense rules, for the day-end summary
-		internal static bool isSalesRule(AccountingTransStruct pTran, ReportAccountingType pAccountingType, int pReconID)
-		{
-			return isSales(pTran, pAccountingType, pReconID);
-		}
-
-		internal static bool isExpenseRule(AccountingTransStruct pTran, ReportAccountingType pAccountingType, int pReconID)
-		{
-			return isExpense(pTran, pAccountingType, pReconID);
-		}
-
 		//outside close-and-post only the day-end's own and reversed transactions count
 		static bool isInRecon(AccountingTransStruct pTran, BalanceStruct pBalance)
 		{

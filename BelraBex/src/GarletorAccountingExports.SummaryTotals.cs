@@ -947,7 +947,7 @@ namespace BelraBex
             return lvLines;
         }
 
-        static bool isSales(
+        internal static bool isSales(
             AccountingTransStruct pTran,
             ReportAccountingType pAccountingType, int pExportID)
         {
@@ -973,7 +973,7 @@ namespace BelraBex
             return true;
         }
 
-        static bool isExpense(
+        internal static bool isExpense(
             AccountingTransStruct pTran,
             ReportAccountingType pAccountingType, int pExportID)
         {

@@ -41,9 +41,9 @@ namespace TorteBex.Revenue
             {
                 return (Report)null;
             }
-            List<string> list = new List<string>();
-            list.Add("This report produces daily revenue, month to date and year to date with comparison to budget(if specified).For accommodation and conferences, revenue is presented by Revenue Centre and GL code and then by Reservation Type(if selected)");
-            list.Add("POS revenue is produced by Revenue Centre/time frame (Breakfast. Lunch and dinner) and GL code. Revenue centre is set for each terminal where sales  occurs.This way you are able to group sales together by area(e.g.all revenue is the one bar vs another bar etc.)");
+            List<string> descriptionList = new List<string>();
+            descriptionList.Add("This report produces daily revenue, month to date and year to date with comparison to budget(if specified).For accommodation and conferences, revenue is presented by Revenue Centre and GL code and then by Reservation Type(if selected)");
+            descriptionList.Add("POS revenue is produced by Revenue Centre/time frame (Breakfast. Lunch and dinner) and GL code. Revenue centre is set for each terminal where sales  occurs.This way you are able to group sales together by area(e.g.all revenue is the one bar vs another bar etc.)");
             this.mExcelView = new ClosedXML("Daily Revenue vs Budget by Revenue Centre");
             try
             {
@@ -51,9 +51,9 @@ namespace TorteBex.Revenue
                 this.mRow = col = 1;
                 this.mCol = col;
                 bool vatIncl = pDailyRevenueDetails.VatIncl;
-                bool flag = false;
+                bool hasConference = false;
                 if (GarletorCache.ProductTypes != null)
-                    flag = ((IEnumerable<SdhProductType>)GarletorCache.ProductTypes).Count<SdhProductType>((Func<SdhProductType, bool>)(PT => PT.IsConference || PT.IsConferenceRoom)) > 0;
+                    hasConference = GarletorCache.ProductTypes.Count(PT => PT.IsConference || PT.IsConferenceRoom) > 0;
                 this.mExcelView.addRowToColumnHeadersRange(1);
                 this.mExcelView.setColAlignment(2, HorizontalAlignment.Left);
                 this.mExcelView.setColAlignment(2, HorizontalAlignment.Center);
@@ -119,10 +119,10 @@ namespace TorteBex.Revenue
                         DBType = DbType.DateTime,
                         Value = (object)new DateTime(selectedDayEnd.CloseDate.Year, selectedDayEnd.CloseDate.Month, 1)
                     });
-                    DataTable dataSetTable1 = HelperClass.GetDataSetTable(HelperClass.GetDataSet2("SELECT TOP 1 SalesReconID FROM SdSalesRecon WHERE SalesReconDate >= @StartDate ORDER BY SalesReconDate", intParams));
-                    int num1 = selectedDayEnd.ReconID;
-                    if (dataSetTable1.Rows.Count > 0)
-                        num1 = Convert.ToInt32(dataSetTable1.Rows[0].ItemArray[0]);
+                    DataTable monthStartRecon = HelperClass.GetDataSetTable(HelperClass.GetDataSet2("SELECT TOP 1 SalesReconID FROM SdSalesRecon WHERE SalesReconDate >= @StartDate ORDER BY SalesReconDate", intParams));
+                    int monthStartReconID = selectedDayEnd.ReconID;
+                    if (monthStartRecon.Rows.Count > 0)
+                        monthStartReconID = Convert.ToInt32(monthStartRecon.Rows[0].ItemArray[0]);
                     intParams.Clear();
                     intParams.Add(new DBParam()
                     {
@@ -134,7 +134,7 @@ namespace TorteBex.Revenue
                     {
                         Name = "@PreviousDayEndID",
                         DBType = DbType.Int32,
-                        Value = (object)num1
+                        Value = monthStartReconID
                     });
                     intParams.Add(new DBParam()
                     {
@@ -162,10 +162,10 @@ namespace TorteBex.Revenue
                         DBType = DbType.DateTime,
                         Value = (object)new DateTime(selectedDayEnd.CloseDate.Year, 1, 1)
                     });
-                    DataTable dataSetTable2 = HelperClass.GetDataSetTable(HelperClass.GetDataSet2("SELECT TOP 1 SalesReconID FROM SdSalesRecon WHERE SalesReconDate >= @StartDate ORDER BY SalesReconDate", intParams));
-                    int num2 = selectedDayEnd.ReconID;
-                    if (dataSetTable2.Rows.Count > 0)
-                        num2 = Convert.ToInt32(dataSetTable2.Rows[0].ItemArray[0]);
+                    DataTable yearStartRecon = HelperClass.GetDataSetTable(HelperClass.GetDataSet2("SELECT TOP 1 SalesReconID FROM SdSalesRecon WHERE SalesReconDate >= @StartDate ORDER BY SalesReconDate", intParams));
+                    int yearStartReconID = selectedDayEnd.ReconID;
+                    if (yearStartRecon.Rows.Count > 0)
+                        yearStartReconID = Convert.ToInt32(yearStartRecon.Rows[0].ItemArray[0]);
                     intParams.Clear();
                     intParams.Add(new DBParam()
                     {
@@ -177,7 +177,7 @@ namespace TorteBex.Revenue
                     {
                         Name = "@PreviousDayEndID",
                         DBType = DbType.Int32,
-                        Value = (object)num2
+                        Value = yearStartReconID
                     });
                     intParams.Add(new DBParam()
                     {
@@ -198,15 +198,15 @@ namespace TorteBex.Revenue
                         Value = (object)new DateTime(selectedDayEnd.CloseDate.Year, 1, 1)
                     });
                     dataSets.Add(HelperClass.GetDataSetStoredProcedure2("DailyRevenue", intParams));
-                    decimal num1a = System.Convert.ToDecimal(0);
-                    decimal num2a = System.Convert.ToDecimal(0);
-                    decimal num3a = System.Convert.ToDecimal(0);
-                    decimal num1b = System.Convert.ToDecimal(0);
-                    decimal num2b = System.Convert.ToDecimal(0);
-                    decimal num3b = System.Convert.ToDecimal(0);
-                    decimal num1c = System.Convert.ToDecimal(0);
-                    decimal num2c = System.Convert.ToDecimal(0);
-                    decimal num3c = System.Convert.ToDecimal(0);
+                    decimal totalOtherAccomToday = System.Convert.ToDecimal(0);
+                    decimal totalOtherAccomMonth = System.Convert.ToDecimal(0);
+                    decimal totalOtherAccomYear = System.Convert.ToDecimal(0);
+                    decimal totalDebtorToday = System.Convert.ToDecimal(0);
+                    decimal totalDebtorMonth = System.Convert.ToDecimal(0);
+                    decimal totalDebtorYear = System.Convert.ToDecimal(0);
+                    decimal totalLevyToday = System.Convert.ToDecimal(0);
+                    decimal totalLevyMonth = System.Convert.ToDecimal(0);
+                    decimal totalLevyYear = System.Convert.ToDecimal(0);
                     if (dataSets != null && dataSets.Count > 0)
                     {
                         this.mCol = 1;
@@ -240,7 +240,7 @@ namespace TorteBex.Revenue
                         ++this.mRow;
                         this.mExcelView.setCellValue(this.mRow, this.mCol, (object)"No. of Unsold Accom Rooms");
                         ++this.mRow;
-                        if (flag && Devices.MayExecuteApp(128))
+                        if (hasConference && Devices.MayExecuteApp(128))
                         {
                             this.mExcelView.setCellValue(this.mRow, this.mCol, (object)"No. of Accom Rooms not Linked to Conference");
                             ++this.mRow;
@@ -269,33 +269,33 @@ namespace TorteBex.Revenue
                         this.mExcelView.setCellColor(this.mRow, this.mCol, Color.FromArgb(201, 223, 236));
                         ++this.mRow;
                         this.mExcelView.setCellValue(this.mRow, this.mCol, (object)"Cancellation Fee's");
-                        decimal num4a = Utils.SQLObjectGetDecimal(dataSets[0].Tables[0].Rows[0][19]);
+                        decimal cancellationFeesToday = Utils.SQLObjectGetDecimal(dataSets[0].Tables[0].Rows[0][19]);
                         this.mExcelView.setCellFormat(this.mRow, 2, this.mExcelView.getCurrencyFormat());
-                        this.mExcelView.setCellValue(this.mRow, 2, (object)num4a);
-                        num1a += num4a;
-                        decimal num4b = Utils.SQLObjectGetDecimal(dataSets[1].Tables[0].Rows[0][19]);
+                        this.mExcelView.setCellValue(this.mRow, 2, cancellationFeesToday);
+                        totalOtherAccomToday += cancellationFeesToday;
+                        decimal cancellationFeesMonth = Utils.SQLObjectGetDecimal(dataSets[1].Tables[0].Rows[0][19]);
                         this.mExcelView.setCellFormat(this.mRow, 3, this.mExcelView.getCurrencyFormat());
-                        this.mExcelView.setCellValue(this.mRow, 3, (object)num4b);
-                        num2a += num4b;
-                        decimal num4c = Utils.SQLObjectGetDecimal(dataSets[2].Tables[0].Rows[0][19]);
+                        this.mExcelView.setCellValue(this.mRow, 3, cancellationFeesMonth);
+                        totalOtherAccomMonth += cancellationFeesMonth;
+                        decimal cancellationFeesYear = Utils.SQLObjectGetDecimal(dataSets[2].Tables[0].Rows[0][19]);
                         this.mExcelView.setCellFormat(this.mRow, 4, this.mExcelView.getCurrencyFormat());
-                        this.mExcelView.setCellValue(this.mRow, 4, (object)num4c);
-                        num3a += num4c;
+                        this.mExcelView.setCellValue(this.mRow, 4, cancellationFeesYear);
+                        totalOtherAccomYear += cancellationFeesYear;
                         ++this.mRow;
                         List<DailyRevenueVSBudget.GlCodes> glCodesVsMealCategory = this.getAllGLCodes(pDailyRevenueDetails.ReconID);
-                        int row2 = this.mRow;
-                        decimal num3 = new decimal();
-                        decimal num4 = new decimal();
+                        int startRow = this.mRow;
+                        decimal revenue = new decimal();
+                        decimal reversals = new decimal();
                         foreach (DailyRevenueVSBudget.GlCodes glCodes in glCodesVsMealCategory)
                         {
-                            num3 = new decimal();
-                            num4 = new decimal();
+                            revenue = new decimal();
+                            reversals = new decimal();
                             if (glCodes.GlCode != "" && glCodes.GlCode != null)
                             {
-                                bool flag2 = false;
+                                bool hasGlCodeRow = false;
                                 for (int index = 0; index < 3; ++index)
                                 {
-                                    this.mRow = row2;
+                                    this.mRow = startRow;
                                     switch (index)
                                     {
                                         case 0:
@@ -352,10 +352,10 @@ namespace TorteBex.Revenue
                                                 DBType = DbType.DateTime,
                                                 Value = (object)new DateTime(selectedDayEnd.CloseDate.Year, selectedDayEnd.CloseDate.Month, 1)
                                             });
-                                            DataTable dataSetTable3 = HelperClass.GetDataSetTable(HelperClass.GetDataSet2("SELECT TOP 1 SalesReconID FROM SdSalesRecon WHERE SalesReconDate >= @StartDate ORDER BY SalesReconDate", dbParamList));
-                                            int num5 = selectedDayEnd.ReconID;
-                                            if (dataSetTable3.Rows.Count > 0)
-                                                num5 = Convert.ToInt32(dataSetTable3.Rows[0].ItemArray[0]);
+                                            DataTable glMonthStartRecon = HelperClass.GetDataSetTable(HelperClass.GetDataSet2("SELECT TOP 1 SalesReconID FROM SdSalesRecon WHERE SalesReconDate >= @StartDate ORDER BY SalesReconDate", dbParamList));
+                                            int glMonthStartReconID = selectedDayEnd.ReconID;
+                                            if (glMonthStartRecon.Rows.Count > 0)
+                                                glMonthStartReconID = Convert.ToInt32(glMonthStartRecon.Rows[0].ItemArray[0]);
                                             dbParamList.Clear();
                                             dbParamList.Add(new DBParam()
                                             {
@@ -367,7 +367,7 @@ namespace TorteBex.Revenue
                                             {
                                                 Name = "@PreviousDayEndID",
                                                 DBType = DbType.Int32,
-                                                Value = (object)num5
+                                                Value = glMonthStartReconID
                                             });
                                             dbParamList.Add(new DBParam()
                                             {
@@ -396,10 +396,10 @@ namespace TorteBex.Revenue
                                                 DBType = DbType.DateTime,
                                                 Value = (object)new DateTime(selectedDayEnd.CloseDate.Year, 1, 1)
                                             });
-                                            DataTable dataSetTable4 = HelperClass.GetDataSetTable(HelperClass.GetDataSet2("SELECT TOP 1 SalesReconID FROM SdSalesRecon WHERE SalesReconDate >= @StartDate ORDER BY SalesReconDate", dbParamList));
-                                            int num6 = selectedDayEnd.ReconID;
-                                            if (dataSetTable4.Rows.Count > 0)
-                                                num6 = Convert.ToInt32(dataSetTable4.Rows[0].ItemArray[0]);
+                                            DataTable glYearStartRecon = HelperClass.GetDataSetTable(HelperClass.GetDataSet2("SELECT TOP 1 SalesReconID FROM SdSalesRecon WHERE SalesReconDate >= @StartDate ORDER BY SalesReconDate", dbParamList));
+                                            int glYearStartReconID = selectedDayEnd.ReconID;
+                                            if (glYearStartRecon.Rows.Count > 0)
+                                                glYearStartReconID = Convert.ToInt32(glYearStartRecon.Rows[0].ItemArray[0]);
                                             dbParamList.Clear();
                                             dbParamList.Add(new DBParam()
                                             {
@@ -411,7 +411,7 @@ namespace TorteBex.Revenue
                                             {
                                                 Name = "@PreviousDayEndID",
                                                 DBType = DbType.Int32,
-                                                Value = (object)num6
+                                                Value = glYearStartReconID
                                             });
                                             dbParamList.Add(new DBParam()
                                             {
@@ -427,45 +427,45 @@ namespace TorteBex.Revenue
                                             });
                                             break;
                                     }
-                                    DataTable dataSetTable5 = HelperClass.GetDataSetTable(HelperClass.GetDataSet2(" SELECT (SELECT SUM(CASE WHEN (@IncludeTax = 0) THEN (T.Amount - T.Tax1) ELSE T.Amount END) AS Revenue from SdTransactions T (NOLOCK) INNER JOIN GarletorProducts (NOLOCK) ON T.ProductID=GarletorProducts.ProductID INNER JOIN GarletorProductTypes (NOLOCK) ON GarletorProducts.ProductTypeID = GarletorProductTypes.ProductTypeID WHERE T.TerminalID ='Acc' AND T.ProductID IN (SELECT G.ProductID FROM GarletorGLCodes G WHERE G.GLAccount = @GlCode AND G.PosRevenueID IS NULL) AND T.SalesReconID >= @PreviousDayEndID AND T.SalesReconID <= @SelectedDayEndID AND T.SalesReconID > 0 AND T.PaymentTypeID IS NULL AND T.ExpenseTypeID IS NULL AND T.ProductID <> " + 3.ToString() + " AND ((T.ReservationID IS NOT NULL) OR (T.AccountID IS NULL)) AND GarletorProductTypes.ProductTypeType=" + 1.ToString() + ")" + " ,(SELECT (SELECT (SUM(CASE WHEN (@IncludeTax = 0) THEN (T.Amount - T.Tax1) ELSE T.Amount END) * -1) AS Revenue from SdTransactions T (NOLOCK) INNER JOIN GarletorProducts (NOLOCK) ON T.ProductID=GarletorProducts.ProductID INNER JOIN GarletorProductTypes (NOLOCK) ON GarletorProducts.ProductTypeID = GarletorProductTypes.ProductTypeID WHERE T.TerminalID ='Acc' AND T.ProductID IN (SELECT G.ProductID FROM GarletorGLCodes G WHERE G.GLAccount = @GlCode AND G.PosRevenueID IS NULL) AND T.Reversed_SalesReconID >= @PreviousDayEndID AND T.Reversed_SalesReconID <= @SelectedDayEndID AND T.Reversed_SalesReconID > 0 AND T.PaymentTypeID IS NULL AND T.ExpenseTypeID IS NULL AND T.ProductID <> " + 3.ToString() + " AND ((T.ReservationID IS NOT NULL) OR (T.AccountID IS NULL)) AND GarletorProductTypes.ProductTypeType=" + 1.ToString() + "))", dbParamList));
-                                    if (dataSetTable5.Rows.Count > 0)
+                                    DataTable glRevenue = HelperClass.GetDataSetTable(HelperClass.GetDataSet2(" SELECT (SELECT SUM(CASE WHEN (@IncludeTax = 0) THEN (T.Amount - T.Tax1) ELSE T.Amount END) AS Revenue from SdTransactions T (NOLOCK) INNER JOIN GarletorProducts (NOLOCK) ON T.ProductID=GarletorProducts.ProductID INNER JOIN GarletorProductTypes (NOLOCK) ON GarletorProducts.ProductTypeID = GarletorProductTypes.ProductTypeID WHERE T.TerminalID ='Acc' AND T.ProductID IN (SELECT G.ProductID FROM GarletorGLCodes G WHERE G.GLAccount = @GlCode AND G.PosRevenueID IS NULL) AND T.SalesReconID >= @PreviousDayEndID AND T.SalesReconID <= @SelectedDayEndID AND T.SalesReconID > 0 AND T.PaymentTypeID IS NULL AND T.ExpenseTypeID IS NULL AND T.ProductID <> " + 3.ToString() + " AND ((T.ReservationID IS NOT NULL) OR (T.AccountID IS NULL)) AND GarletorProductTypes.ProductTypeType=" + 1.ToString() + ")" + " ,(SELECT (SELECT (SUM(CASE WHEN (@IncludeTax = 0) THEN (T.Amount - T.Tax1) ELSE T.Amount END) * -1) AS Revenue from SdTransactions T (NOLOCK) INNER JOIN GarletorProducts (NOLOCK) ON T.ProductID=GarletorProducts.ProductID INNER JOIN GarletorProductTypes (NOLOCK) ON GarletorProducts.ProductTypeID = GarletorProductTypes.ProductTypeID WHERE T.TerminalID ='Acc' AND T.ProductID IN (SELECT G.ProductID FROM GarletorGLCodes G WHERE G.GLAccount = @GlCode AND G.PosRevenueID IS NULL) AND T.Reversed_SalesReconID >= @PreviousDayEndID AND T.Reversed_SalesReconID <= @SelectedDayEndID AND T.Reversed_SalesReconID > 0 AND T.PaymentTypeID IS NULL AND T.ExpenseTypeID IS NULL AND T.ProductID <> " + 3.ToString() + " AND ((T.ReservationID IS NOT NULL) OR (T.AccountID IS NULL)) AND GarletorProductTypes.ProductTypeType=" + 1.ToString() + "))", dbParamList));
+                                    if (glRevenue.Rows.Count > 0)
                                     {
-                                        foreach (DataRow row3 in (InternalDataCollectionBase)dataSetTable5.Rows)
+                                        foreach (DataRow revenueRow in glRevenue.Rows)
                                         {
-                                            num3 = Utils.SQLObjectGetDecimal(row3[0]);
-                                            num4 = Utils.SQLObjectGetDecimal(row3[1]);
+                                            revenue = Utils.SQLObjectGetDecimal(revenueRow[0]);
+                                            reversals = Utils.SQLObjectGetDecimal(revenueRow[1]);
                                             if (this.mCol == 2)
                                             {
-                                                flag2 = true;
+                                                hasGlCodeRow = true;
                                                 this.mExcelView.setCellValue(this.mRow, 1, (object)(glCodes.GlCode + " / " + glCodes.GLAccountDescription));
                                             }
                                             this.mExcelView.setCellFormat(this.mRow, this.mCol, this.mExcelView.getCurrencyFormat());
-                                            this.mExcelView.setCellValue(this.mRow++, this.mCol, (object)(num3 + num4));
+                                            this.mExcelView.setCellValue(this.mRow++, this.mCol, (revenue + reversals));
                                             if (this.mCol == 2)
-                                                num1a += num3 + num4;
+                                                totalOtherAccomToday += revenue + reversals;
                                             else if (this.mCol == 3)
-                                                num2a += num3 + num4;
+                                                totalOtherAccomMonth += revenue + reversals;
                                             else if (this.mCol == 4)
-                                                num3a += num3 + num4;
+                                                totalOtherAccomYear += revenue + reversals;
                                         }
                                     }
                                 }
-                                if (flag2 && num3 <= Decimal.Zero && num4 <= Decimal.Zero)
+                                if (hasGlCodeRow && revenue <= Decimal.Zero && reversals <= Decimal.Zero)
                                 {
                                     --this.mRow;
                                     this.mExcelView.DeleteRow(this.mRow);
                                 }
                                 else
-                                    ++row2;
+                                    ++startRow;
                             }
                         }
-                        row2 = this.mRow;
-                        num3 = Convert.ToDecimal(0);
-                        num4 = Convert.ToDecimal(0);
-                        for (int index1 = 0; index1 < 3; ++index1)
+                        startRow = this.mRow;
+                        revenue = Convert.ToDecimal(0);
+                        reversals = Convert.ToDecimal(0);
+                        for (int index = 0; index < 3; ++index)
                         {
-                            this.mRow = row2;
-                            switch (index1)
+                            this.mRow = startRow;
+                            switch (index)
                             {
                                 case 0:
                                     this.mCol = 2;
@@ -477,9 +477,9 @@ namespace TorteBex.Revenue
                                     this.mCol = 4;
                                     break;
                             }
-                            string str = " SELECT (SELECT SUM(CASE WHEN (@IncludeTax = 0) THEN (T.Amount - T.Tax1) ELSE T.Amount END) AS Revenue from SdTransactions T (NOLOCK) INNER JOIN GarletorProducts (NOLOCK) ON T.ProductID=GarletorProducts.ProductID INNER JOIN GarletorProductTypes (NOLOCK) ON GarletorProducts.ProductTypeID = GarletorProductTypes.ProductTypeID WHERE T.TerminalID = 'Acc' AND T.ProductID NOT IN (SELECT G.ProductID FROM GarletorGLCodes G WHERE G.GLAccount IS NOT NULL AND G.PosRevenueID IS NULL) AND T.SalesReconID >= @PreviousDayEndID AND T.SalesReconID <= @SelectedDayEndID AND T.SalesReconID > 0 AND T.PaymentTypeID IS NULL AND T.ExpenseTypeID IS NULL AND T.ProductID <> " + 3.ToString() + " AND ((T.ReservationID IS NOT NULL) OR (T.AccountID IS NULL)) AND GarletorProductTypes.ProductTypeType=" + 1.ToString() + ")" + " ,(SELECT (SELECT (SUM(CASE WHEN (@IncludeTax = 0) THEN (T.Amount - T.Tax1) ELSE T.Amount END) * -1) AS Revenue from SdTransactions T (NOLOCK) INNER JOIN GarletorProducts (NOLOCK) ON T.ProductID=GarletorProducts.ProductID INNER JOIN GarletorProductTypes (NOLOCK) ON GarletorProducts.ProductTypeID = GarletorProductTypes.ProductTypeID WHERE T.TerminalID = 'Acc' AND T.ProductID NOT IN (SELECT G.ProductID FROM GarletorGLCodes G WHERE G.GLAccount IS NOT NULL AND G.PosRevenueID IS NULL) AND T.Reversed_SalesReconID >= @PreviousDayEndID AND T.Reversed_SalesReconID <= @SelectedDayEndID AND T.Reversed_SalesReconID > 0 AND T.PaymentTypeID IS NULL AND T.ExpenseTypeID IS NULL AND T.ProductID <> " + 3.ToString() + " AND ((T.ReservationID IS NOT NULL) OR (T.AccountID IS NULL)) AND GarletorProductTypes.ProductTypeType=" + 1.ToString() + "))";
+                            string unspecifiedGlCodeQuery = " SELECT (SELECT SUM(CASE WHEN (@IncludeTax = 0) THEN (T.Amount - T.Tax1) ELSE T.Amount END) AS Revenue from SdTransactions T (NOLOCK) INNER JOIN GarletorProducts (NOLOCK) ON T.ProductID=GarletorProducts.ProductID INNER JOIN GarletorProductTypes (NOLOCK) ON GarletorProducts.ProductTypeID = GarletorProductTypes.ProductTypeID WHERE T.TerminalID = 'Acc' AND T.ProductID NOT IN (SELECT G.ProductID FROM GarletorGLCodes G WHERE G.GLAccount IS NOT NULL AND G.PosRevenueID IS NULL) AND T.SalesReconID >= @PreviousDayEndID AND T.SalesReconID <= @SelectedDayEndID AND T.SalesReconID > 0 AND T.PaymentTypeID IS NULL AND T.ExpenseTypeID IS NULL AND T.ProductID <> " + 3.ToString() + " AND ((T.ReservationID IS NOT NULL) OR (T.AccountID IS NULL)) AND GarletorProductTypes.ProductTypeType=" + 1.ToString() + ")" + " ,(SELECT (SELECT (SUM(CASE WHEN (@IncludeTax = 0) THEN (T.Amount - T.Tax1) ELSE T.Amount END) * -1) AS Revenue from SdTransactions T (NOLOCK) INNER JOIN GarletorProducts (NOLOCK) ON T.ProductID=GarletorProducts.ProductID INNER JOIN GarletorProductTypes (NOLOCK) ON GarletorProducts.ProductTypeID = GarletorProductTypes.ProductTypeID WHERE T.TerminalID = 'Acc' AND T.ProductID NOT IN (SELECT G.ProductID FROM GarletorGLCodes G WHERE G.GLAccount IS NOT NULL AND G.PosRevenueID IS NULL) AND T.Reversed_SalesReconID >= @PreviousDayEndID AND T.Reversed_SalesReconID <= @SelectedDayEndID AND T.Reversed_SalesReconID > 0 AND T.PaymentTypeID IS NULL AND T.ExpenseTypeID IS NULL AND T.ProductID <> " + 3.ToString() + " AND ((T.ReservationID IS NOT NULL) OR (T.AccountID IS NULL)) AND GarletorProductTypes.ProductTypeType=" + 1.ToString() + "))";
                             List<DBParam> dbParamList = new List<DBParam>();
-                            switch (index1)
+                            switch (index)
                             {
                                 case 0:
                                     dbParamList.Clear();
@@ -510,10 +510,10 @@ namespace TorteBex.Revenue
                                         DBType = DbType.DateTime,
                                         Value = (object)new DateTime(selectedDayEnd.CloseDate.Year, selectedDayEnd.CloseDate.Month, 1)
                                     });
-                                    DataTable dataSetTable3 = HelperClass.GetDataSetTable(HelperClass.GetDataSet2("SELECT TOP 1 SalesReconID FROM SdSalesRecon WHERE SalesReconDate >= @StartDate ORDER BY SalesReconDate", dbParamList));
-                                    int num5 = selectedDayEnd.ReconID;
-                                    if (dataSetTable3.Rows.Count > 0)
-                                        num5 = Convert.ToInt32(dataSetTable3.Rows[0].ItemArray[0]);
+                                    DataTable glMonthStartRecon = HelperClass.GetDataSetTable(HelperClass.GetDataSet2("SELECT TOP 1 SalesReconID FROM SdSalesRecon WHERE SalesReconDate >= @StartDate ORDER BY SalesReconDate", dbParamList));
+                                    int glMonthStartReconID = selectedDayEnd.ReconID;
+                                    if (glMonthStartRecon.Rows.Count > 0)
+                                        glMonthStartReconID = Convert.ToInt32(glMonthStartRecon.Rows[0].ItemArray[0]);
                                     dbParamList.Clear();
                                     dbParamList.Add(new DBParam()
                                     {
@@ -525,7 +525,7 @@ namespace TorteBex.Revenue
                                     {
                                         Name = "@PreviousDayEndID",
                                         DBType = DbType.Int32,
-                                        Value = (object)num5
+                                        Value = glMonthStartReconID
                                     });
                                     dbParamList.Add(new DBParam()
                                     {
@@ -542,10 +542,10 @@ namespace TorteBex.Revenue
                                         DBType = DbType.DateTime,
                                         Value = (object)new DateTime(selectedDayEnd.CloseDate.Year, 1, 1)
                                     });
-                                    DataTable dataSetTable4 = HelperClass.GetDataSetTable(HelperClass.GetDataSet2("SELECT TOP 1 SalesReconID FROM SdSalesRecon WHERE SalesReconDate >= @StartDate ORDER BY SalesReconDate", dbParamList));
-                                    int num6 = selectedDayEnd.ReconID;
-                                    if (dataSetTable4.Rows.Count > 0)
-                                        num6 = Convert.ToInt32(dataSetTable4.Rows[0].ItemArray[0]);
+                                    DataTable glYearStartRecon = HelperClass.GetDataSetTable(HelperClass.GetDataSet2("SELECT TOP 1 SalesReconID FROM SdSalesRecon WHERE SalesReconDate >= @StartDate ORDER BY SalesReconDate", dbParamList));
+                                    int glYearStartReconID = selectedDayEnd.ReconID;
+                                    if (glYearStartRecon.Rows.Count > 0)
+                                        glYearStartReconID = Convert.ToInt32(glYearStartRecon.Rows[0].ItemArray[0]);
                                     dbParamList.Clear();
                                     dbParamList.Add(new DBParam()
                                     {
@@ -557,7 +557,7 @@ namespace TorteBex.Revenue
                                     {
                                         Name = "@PreviousDayEndID",
                                         DBType = DbType.Int32,
-                                        Value = (object)num6
+                                        Value = glYearStartReconID
                                     });
                                     dbParamList.Add(new DBParam()
                                     {
@@ -567,23 +567,23 @@ namespace TorteBex.Revenue
                                     });
                                     break;
                             }
-                            DataTable dataSetTable6 = HelperClass.GetDataSetTable(HelperClass.GetDataSet2(str, dbParamList));
-                            if (dataSetTable6.Rows.Count > 0)
+                            DataTable unspecifiedGlRevenue = HelperClass.GetDataSetTable(HelperClass.GetDataSet2(unspecifiedGlCodeQuery, dbParamList));
+                            if (unspecifiedGlRevenue.Rows.Count > 0)
                             {
-                                foreach (DataRow row3 in (InternalDataCollectionBase)dataSetTable6.Rows)
+                                foreach (DataRow revenueRow in unspecifiedGlRevenue.Rows)
                                 {
-                                    num3 = Utils.SQLObjectGetDecimal(row3[0]);
-                                    num4 = Utils.SQLObjectGetDecimal(row3[1]);
+                                    revenue = Utils.SQLObjectGetDecimal(revenueRow[0]);
+                                    reversals = Utils.SQLObjectGetDecimal(revenueRow[1]);
                                     if (this.mCol == 2)
                                         this.mExcelView.setCellValue(this.mRow, 1, (object)"< Unspecified GL Code Accom >");
                                     this.mExcelView.setCellFormat(this.mRow, this.mCol, this.mExcelView.getCurrencyFormat());
-                                    this.mExcelView.setCellValue(this.mRow++, this.mCol, (object)(num3 + num4));
+                                    this.mExcelView.setCellValue(this.mRow++, this.mCol, (revenue + reversals));
                                     if (this.mCol == 2)
-                                        num1a += num3 + num4;
+                                        totalOtherAccomToday += revenue + reversals;
                                     else if (this.mCol == 3)
-                                        num2a += num3 + num4;
+                                        totalOtherAccomMonth += revenue + reversals;
                                     else if (this.mCol == 4)
-                                        num3a += num3 + num4;
+                                        totalOtherAccomYear += revenue + reversals;
                                 }
                             }
                         }
@@ -592,13 +592,13 @@ namespace TorteBex.Revenue
                         this.mExcelView.setCellValue(this.mRow, this.mCol, (object)"Total Other Accom Revenue");
                         this.mExcelView.setCellColor(this.mRow, this.mCol, Color.FromArgb(207, 236, 236));
                         this.mExcelView.setCellFormat(this.mRow, 2, this.mExcelView.getCurrencyFormat());
-                        this.mExcelView.setCellValue(this.mRow, 2, (object)num1a);
+                        this.mExcelView.setCellValue(this.mRow, 2, totalOtherAccomToday);
                         this.mExcelView.setCellColor(this.mRow, 2, Color.FromArgb(207, 236, 236));
                         this.mExcelView.setCellFormat(this.mRow, 3, this.mExcelView.getCurrencyFormat());
-                        this.mExcelView.setCellValue(this.mRow, 3, (object)num2a);
+                        this.mExcelView.setCellValue(this.mRow, 3, totalOtherAccomMonth);
                         this.mExcelView.setCellColor(this.mRow, 3, Color.FromArgb(207, 236, 236));
                         this.mExcelView.setCellFormat(this.mRow, 4, this.mExcelView.getCurrencyFormat());
-                        this.mExcelView.setCellValue(this.mRow, 4, (object)num3a);
+                        this.mExcelView.setCellValue(this.mRow, 4, totalOtherAccomYear);
                         this.mExcelView.setCellColor(this.mRow, 4, Color.FromArgb(207, 236, 236));
                         ++this.mRow;
                         int totalAccomRow = this.mRow;
@@ -628,7 +628,7 @@ namespace TorteBex.Revenue
                             this.mExcelView.setCellColor(this.mRow, this.mCol, Color.FromArgb(207, 236, 236));
                             ++this.mRow;
                         }
-                        if (flag)
+                        if (hasConference)
                         {
                             this.mExcelView.setCellFontBold(this.mRow, this.mCol);
                             this.mExcelView.mergeAndAlign(this.mRow, this.mCol, this.mRow, 4, HorizontalAlignment.Center, VerticalAlignment.Center);
@@ -657,18 +657,18 @@ namespace TorteBex.Revenue
                         this.mExcelView.setCellValue(this.mRow, 1, (object)"Covers");
                         this.mExcelView.setCellColor(this.mRow, 1, Color.FromArgb(201, 223, 236));
                         ++this.mRow;
-                        string str1 = " SELECT SUM(PT.Covers) FROM SdPosTabs PT WHERE PT.PosTabID IN (SELECT T.PosTabID FROM  SdTransactions T WHERE PT.Closed  = " + DatabaseHandler.SQLBoolean(true) + " AND T.SalesReconID IN (SELECT S.SalesReconID FROM SdSalesRecon S WHERE S.SalesReconID >= @PreviousDayEndID AND S.SalesReconID <= @SelectedDayEndID AND S.SalesReconID > 0)  AND T.MealCategoryTimeID IS NOT NULL AND T.MealCategoryTimeID = " + 1.ToString() + ");";
-                        string str2 = " SELECT SUM(PT.Covers) FROM SdPosTabs PT WHERE PT.PosTabID IN (SELECT T.PosTabID FROM  SdTransactions T WHERE PT.Closed  = " + DatabaseHandler.SQLBoolean(true) + " AND T.SalesReconID IN (SELECT S.SalesReconID FROM SdSalesRecon S WHERE S.SalesReconID >= @PreviousDayEndID AND S.SalesReconID <= @SelectedDayEndID AND S.SalesReconID > 0)  AND T.MealCategoryTimeID IS NOT NULL AND T.MealCategoryTimeID = " + 2.ToString() + ");";
-                        string str3 = " SELECT SUM(PT.Covers) FROM SdPosTabs PT WHERE PT.PosTabID IN (SELECT T.PosTabID FROM  SdTransactions T WHERE PT.Closed  = " + DatabaseHandler.SQLBoolean(true) + " AND T.SalesReconID IN (SELECT S.SalesReconID FROM SdSalesRecon S WHERE S.SalesReconID >= @PreviousDayEndID AND S.SalesReconID <= @SelectedDayEndID AND S.SalesReconID > 0)  AND T.MealCategoryTimeID IS NOT NULL AND T.MealCategoryTimeID = " + 3.ToString() + ");";
-                        decimal num9 = new decimal();
-                        decimal num10 = new decimal();
-                        decimal num11 = new decimal();
-                        decimal num12 = new decimal();
-                        decimal num13 = new decimal();
-                        decimal num14 = new decimal();
-                        decimal num15 = new decimal();
-                        decimal num16 = new decimal();
-                        decimal num17 = new decimal();
+                        string breakfastCoversQuery = " SELECT SUM(PT.Covers) FROM SdPosTabs PT WHERE PT.PosTabID IN (SELECT T.PosTabID FROM  SdTransactions T WHERE PT.Closed  = " + DatabaseHandler.SQLBoolean(true) + " AND T.SalesReconID IN (SELECT S.SalesReconID FROM SdSalesRecon S WHERE S.SalesReconID >= @PreviousDayEndID AND S.SalesReconID <= @SelectedDayEndID AND S.SalesReconID > 0)  AND T.MealCategoryTimeID IS NOT NULL AND T.MealCategoryTimeID = " + 1.ToString() + ");";
+                        string lunchCoversQuery = " SELECT SUM(PT.Covers) FROM SdPosTabs PT WHERE PT.PosTabID IN (SELECT T.PosTabID FROM  SdTransactions T WHERE PT.Closed  = " + DatabaseHandler.SQLBoolean(true) + " AND T.SalesReconID IN (SELECT S.SalesReconID FROM SdSalesRecon S WHERE S.SalesReconID >= @PreviousDayEndID AND S.SalesReconID <= @SelectedDayEndID AND S.SalesReconID > 0)  AND T.MealCategoryTimeID IS NOT NULL AND T.MealCategoryTimeID = " + 2.ToString() + ");";
+                        string dinnerCoversQuery = " SELECT SUM(PT.Covers) FROM SdPosTabs PT WHERE PT.PosTabID IN (SELECT T.PosTabID FROM  SdTransactions T WHERE PT.Closed  = " + DatabaseHandler.SQLBoolean(true) + " AND T.SalesReconID IN (SELECT S.SalesReconID FROM SdSalesRecon S WHERE S.SalesReconID >= @PreviousDayEndID AND S.SalesReconID <= @SelectedDayEndID AND S.SalesReconID > 0)  AND T.MealCategoryTimeID IS NOT NULL AND T.MealCategoryTimeID = " + 3.ToString() + ");";
+                        decimal dinnerCoversMonth = new decimal();
+                        decimal dinnerCoversToday = new decimal();
+                        decimal breakfastCoversYear = new decimal();
+                        decimal breakfastCoversMonth = new decimal();
+                        decimal breakfastCoversToday = new decimal();
+                        decimal lunchCoversYear = new decimal();
+                        decimal lunchCoversMonth = new decimal();
+                        decimal lunchCoversToday = new decimal();
+                        decimal dinnerCoversYear = new decimal();
                         List<DataSet> dataSetList = new List<DataSet>();
                         List<DBParam> coverParams = new List<DBParam>();
                         coverParams.Add(new DBParam()
@@ -696,8 +696,8 @@ namespace TorteBex.Revenue
                             Value = (object)previousDayEnd.CloseDate
                         });
                         DailyRevenueVSBudget.getSQLParamString(coverParams);
-                        DataSet dataSet1 = HelperClass.GetDataSet2(str1 + str2 + str3, coverParams);
-                        dataSetList.Add(dataSet1);
+                        DataSet coversToday = HelperClass.GetDataSet2(breakfastCoversQuery + lunchCoversQuery + dinnerCoversQuery, coverParams);
+                        dataSetList.Add(coversToday);
                         coverParams.Clear();
                         coverParams.Add(new DBParam()
                         {
@@ -705,16 +705,16 @@ namespace TorteBex.Revenue
                             DBType = DbType.DateTime,
                             Value = (object)new DateTime(selectedDayEnd.CloseDate.Year, selectedDayEnd.CloseDate.Month, 1)
                         });
-                        DataTable dataSetTable7 = HelperClass.GetDataSetTable(HelperClass.GetDataSet2("SELECT TOP 1 SalesReconID FROM SdSalesRecon WHERE SalesReconDate >= @StartDate ORDER BY SalesReconDate", coverParams));
-                        int num18 = selectedDayEnd.ReconID;
-                        if (dataSetTable7.Rows.Count > 0)
-                            num18 = Convert.ToInt32(dataSetTable7.Rows[0].ItemArray[0]);
+                        DataTable coversMonthStartRecon = HelperClass.GetDataSetTable(HelperClass.GetDataSet2("SELECT TOP 1 SalesReconID FROM SdSalesRecon WHERE SalesReconDate >= @StartDate ORDER BY SalesReconDate", coverParams));
+                        int coversMonthStartReconID = selectedDayEnd.ReconID;
+                        if (coversMonthStartRecon.Rows.Count > 0)
+                            coversMonthStartReconID = Convert.ToInt32(coversMonthStartRecon.Rows[0].ItemArray[0]);
                         coverParams.Clear();
                         coverParams.Add(new DBParam()
                         {
                             Name = "@PreviousDayEndID",
                             DBType = DbType.Int32,
-                            Value = (object)num18
+                            Value = coversMonthStartReconID
                         });
                         coverParams.Add(new DBParam()
                         {
@@ -735,8 +735,8 @@ namespace TorteBex.Revenue
                             Value = (object)new DateTime(selectedDayEnd.CloseDate.Year, selectedDayEnd.CloseDate.Month, 1)
                         });
                         DailyRevenueVSBudget.getSQLParamString(coverParams);
-                        DataSet dataSet2 = HelperClass.GetDataSet2(str1 + str2 + str3, coverParams);
-                        dataSetList.Add(dataSet2);
+                        DataSet coversMonth = HelperClass.GetDataSet2(breakfastCoversQuery + lunchCoversQuery + dinnerCoversQuery, coverParams);
+                        dataSetList.Add(coversMonth);
                         coverParams.Clear();
                         coverParams.Add(new DBParam()
                         {
@@ -744,16 +744,16 @@ namespace TorteBex.Revenue
                             DBType = DbType.DateTime,
                             Value = (object)new DateTime(selectedDayEnd.CloseDate.Year, 1, 1)
                         });
-                        DataTable dataSetTable8 = HelperClass.GetDataSetTable(HelperClass.GetDataSet2("SELECT TOP 1 SalesReconID FROM SdSalesRecon WHERE SalesReconDate >= @StartDate ORDER BY SalesReconDate", coverParams));
-                        int num19 = selectedDayEnd.ReconID;
-                        if (dataSetTable8.Rows.Count > 0)
-                            num19 = Convert.ToInt32(dataSetTable8.Rows[0].ItemArray[0]);
+                        DataTable coversYearStartRecon = HelperClass.GetDataSetTable(HelperClass.GetDataSet2("SELECT TOP 1 SalesReconID FROM SdSalesRecon WHERE SalesReconDate >= @StartDate ORDER BY SalesReconDate", coverParams));
+                        int coversYearStartReconID = selectedDayEnd.ReconID;
+                        if (coversYearStartRecon.Rows.Count > 0)
+                            coversYearStartReconID = Convert.ToInt32(coversYearStartRecon.Rows[0].ItemArray[0]);
                         coverParams.Clear();
                         coverParams.Add(new DBParam()
                         {
                             Name = "@PreviousDayEndID",
                             DBType = DbType.Int32,
-                            Value = (object)num19
+                            Value = coversYearStartReconID
                         });
                         coverParams.Add(new DBParam()
                         {
@@ -774,57 +774,57 @@ namespace TorteBex.Revenue
                             Value = (object)new DateTime(selectedDayEnd.CloseDate.Year, 1, 1)
                         });
                         DailyRevenueVSBudget.getSQLParamString(coverParams);
-                        DataSet dataSet3 = HelperClass.GetDataSet2(str1 + str2 + str3, coverParams);
-                        dataSetList.Add(dataSet3);
+                        DataSet coversYear = HelperClass.GetDataSet2(breakfastCoversQuery + lunchCoversQuery + dinnerCoversQuery, coverParams);
+                        dataSetList.Add(coversYear);
                         if (dataSetList != null)
                         {
-                            for (int index2 = 0; index2 < dataSetList.Count; ++index2)
+                            for (int periodIndex = 0; periodIndex < dataSetList.Count; ++periodIndex)
                             {
-                                for (int index3 = 0; index3 < dataSetList[index2].Tables.Count; ++index3)
+                                for (int tableIndex = 0; tableIndex < dataSetList[periodIndex].Tables.Count; ++tableIndex)
                                 {
-                                    foreach (DataRow row in (InternalDataCollectionBase)dataSetList[index2].Tables[index3].Rows)
+                                    foreach (DataRow row in dataSetList[periodIndex].Tables[tableIndex].Rows)
                                     {
-                                        switch (index2)
+                                        switch (periodIndex)
                                         {
                                             case 0:
-                                                switch (index3)
+                                                switch (tableIndex)
                                                 {
                                                     case 0:
-                                                        num13 = Utils.SQLObjectGetDecimal(row[0]);
+                                                        breakfastCoversToday = Utils.SQLObjectGetDecimal(row[0]);
                                                         break;
                                                     case 1:
-                                                        num16 = Utils.SQLObjectGetDecimal(row[0]);
+                                                        lunchCoversToday = Utils.SQLObjectGetDecimal(row[0]);
                                                         break;
                                                     case 2:
-                                                        num10 = Utils.SQLObjectGetDecimal(row[0]);
+                                                        dinnerCoversToday = Utils.SQLObjectGetDecimal(row[0]);
                                                         break;
                                                 }
                                                 break;
                                             case 1:
-                                                switch (index3)
+                                                switch (tableIndex)
                                                 {
                                                     case 0:
-                                                        num12 = Utils.SQLObjectGetDecimal(row[0]);
+                                                        breakfastCoversMonth = Utils.SQLObjectGetDecimal(row[0]);
                                                         break;
                                                     case 1:
-                                                        num15 = Utils.SQLObjectGetDecimal(row[0]);
+                                                        lunchCoversMonth = Utils.SQLObjectGetDecimal(row[0]);
                                                         break;
                                                     case 2:
-                                                        num9 = Utils.SQLObjectGetDecimal(row[0]);
+                                                        dinnerCoversMonth = Utils.SQLObjectGetDecimal(row[0]);
                                                         break;
                                                 }
                                                 break;
                                             case 2:
-                                                switch (index3)
+                                                switch (tableIndex)
                                                 {
                                                     case 0:
-                                                        num11 = Utils.SQLObjectGetDecimal(row[0]);
+                                                        breakfastCoversYear = Utils.SQLObjectGetDecimal(row[0]);
                                                         break;
                                                     case 1:
-                                                        num14 = Utils.SQLObjectGetDecimal(row[0]);
+                                                        lunchCoversYear = Utils.SQLObjectGetDecimal(row[0]);
                                                         break;
                                                     case 2:
-                                                        num17 = Utils.SQLObjectGetDecimal(row[0]);
+                                                        dinnerCoversYear = Utils.SQLObjectGetDecimal(row[0]);
                                                         break;
                                                 }
                                                 break;
@@ -833,212 +833,212 @@ namespace TorteBex.Revenue
                                 }
                             }
                             this.mExcelView.setCellValue(this.mRow, 1, (object)"Breakfast Covers");
-                            this.mExcelView.setCellValue(this.mRow, 2, (object)num13);
-                            this.mExcelView.setCellValue(this.mRow, 3, (object)num12);
-                            this.mExcelView.setCellValue(this.mRow, 4, (object)num11);
+                            this.mExcelView.setCellValue(this.mRow, 2, breakfastCoversToday);
+                            this.mExcelView.setCellValue(this.mRow, 3, breakfastCoversMonth);
+                            this.mExcelView.setCellValue(this.mRow, 4, breakfastCoversYear);
                             ++this.mRow;
                             this.mExcelView.setCellValue(this.mRow, 1, (object)"Lunch Covers");
-                            this.mExcelView.setCellValue(this.mRow, 2, (object)num16);
-                            this.mExcelView.setCellValue(this.mRow, 3, (object)num15);
-                            this.mExcelView.setCellValue(this.mRow, 4, (object)num14);
+                            this.mExcelView.setCellValue(this.mRow, 2, lunchCoversToday);
+                            this.mExcelView.setCellValue(this.mRow, 3, lunchCoversMonth);
+                            this.mExcelView.setCellValue(this.mRow, 4, lunchCoversYear);
                             ++this.mRow;
                             this.mExcelView.setCellValue(this.mRow, 1, (object)"Dinner Covers");
-                            this.mExcelView.setCellValue(this.mRow, 2, (object)num10);
-                            this.mExcelView.setCellValue(this.mRow, 3, (object)num9);
-                            this.mExcelView.setCellValue(this.mRow, 4, (object)num17);
+                            this.mExcelView.setCellValue(this.mRow, 2, dinnerCoversToday);
+                            this.mExcelView.setCellValue(this.mRow, 3, dinnerCoversMonth);
+                            this.mExcelView.setCellValue(this.mRow, 4, dinnerCoversYear);
                             ++this.mRow;
-                            decimal num1e1 = new decimal();
-                            decimal num2e1 = new decimal();
-                            decimal num3e1 = new decimal();
+                            decimal totalPOSProdToday = new decimal();
+                            decimal totalPOSProdMonth = new decimal();
+                            decimal totalPOSProdYear = new decimal();
                             if (pDailyRevenueDetails.SplitGL)
                             {
                                 List<DailyRevenueVSBudget.MealCategory> mealCategoryList = new List<DailyRevenueVSBudget.MealCategory>();
-                                foreach (DataRow row3 in (InternalDataCollectionBase)dataSets[0].Tables[2].Rows)
+                                foreach (DataRow todayRow in dataSets[0].Tables[2].Rows)
                                 {
                                     DailyRevenueVSBudget.MealCategory mealCategory = new DailyRevenueVSBudget.MealCategory();
-                                    mealCategory.MealCatID = Utils.SQLObjectGetId(row3[0]);
-                                    mealCategory.GlCode = Utils.SQLObjectGetString(row3[1]);
-                                    mealCategory.GlTotalCol2 = Utils.SQLObjectGetDecimal(row3[2]);
+                                    mealCategory.MealCatID = Utils.SQLObjectGetId(todayRow[0]);
+                                    mealCategory.GlCode = Utils.SQLObjectGetString(todayRow[1]);
+                                    mealCategory.GlTotalCol2 = Utils.SQLObjectGetDecimal(todayRow[2]);
                                     if (string.IsNullOrEmpty(mealCategory.GlCode))
                                         mealCategory.GlCode = "< Unspecified GL Code >";
-                                    DailyRevenueVSBudget.MealCategory mealCat1 = mealCategoryList.Find((Predicate<DailyRevenueVSBudget.MealCategory>)(RC =>
+                                    DailyRevenueVSBudget.MealCategory existingMealCategory = mealCategoryList.Find(RC =>
                                     {
                                         if (RC.MealCatID == mealCategory.MealCatID)
                                             return RC.GlCode == mealCategory.GlCode;
                                         return false;
                                     }
-                                    ));
-                                    if (mealCat1.MealCatID <= 0)
+                                    );
+                                    if (existingMealCategory.MealCatID <= 0)
                                     {
                                         mealCategoryList.Add(mealCategory);
                                     }
                                     else
                                     {
-                                        int index = mealCategoryList.IndexOf(mealCat1);
-                                        mealCat1.GlTotalCol2 += mealCategory.GlTotalCol2;
+                                        int index = mealCategoryList.IndexOf(existingMealCategory);
+                                        existingMealCategory.GlTotalCol2 += mealCategory.GlTotalCol2;
                                         mealCategoryList.RemoveAt(index);
-                                        mealCategoryList.Insert(index, mealCat1);
+                                        mealCategoryList.Insert(index, existingMealCategory);
                                     }
                                 }
-                                foreach (DataRow row4 in (InternalDataCollectionBase)dataSets[1].Tables[2].Rows)
+                                foreach (DataRow monthRow in dataSets[1].Tables[2].Rows)
                                 {
                                     DailyRevenueVSBudget.MealCategory mealCategory = new DailyRevenueVSBudget.MealCategory();
-                                    mealCategory.MealCatID = Utils.SQLObjectGetId(row4[0]);
-                                    mealCategory.GlCode = Utils.SQLObjectGetString(row4[1]);
-                                    mealCategory.GlTotalCol3 = Utils.SQLObjectGetDecimal(row4[2]);
+                                    mealCategory.MealCatID = Utils.SQLObjectGetId(monthRow[0]);
+                                    mealCategory.GlCode = Utils.SQLObjectGetString(monthRow[1]);
+                                    mealCategory.GlTotalCol3 = Utils.SQLObjectGetDecimal(monthRow[2]);
                                     if (string.IsNullOrEmpty(mealCategory.GlCode))
                                         mealCategory.GlCode = "< Unspecified GL Code >";
-                                    DailyRevenueVSBudget.MealCategory mealCat1 = mealCategoryList.Find((Predicate<DailyRevenueVSBudget.MealCategory>)(RC =>
+                                    DailyRevenueVSBudget.MealCategory existingMealCategory = mealCategoryList.Find(RC =>
                                     {
                                         if (RC.MealCatID == mealCategory.MealCatID)
                                             return RC.GlCode == mealCategory.GlCode;
                                         return false;
                                     }
-                                    ));
-                                    if (mealCat1.MealCatID <= 0)
+                                    );
+                                    if (existingMealCategory.MealCatID <= 0)
                                     {
                                         mealCategoryList.Add(mealCategory);
                                     }
                                     else
                                     {
-                                        int index = mealCategoryList.IndexOf(mealCat1);
-                                        mealCat1.GlTotalCol3 += mealCategory.GlTotalCol3;
+                                        int index = mealCategoryList.IndexOf(existingMealCategory);
+                                        existingMealCategory.GlTotalCol3 += mealCategory.GlTotalCol3;
                                         mealCategoryList.RemoveAt(index);
-                                        mealCategoryList.Insert(index, mealCat1);
+                                        mealCategoryList.Insert(index, existingMealCategory);
                                     }
                                 }
-                                foreach (DataRow row5 in (InternalDataCollectionBase)dataSets[2].Tables[2].Rows)
+                                foreach (DataRow yearRow in dataSets[2].Tables[2].Rows)
                                 {
                                     DailyRevenueVSBudget.MealCategory mealCategory = new DailyRevenueVSBudget.MealCategory();
-                                    mealCategory.MealCatID = Utils.SQLObjectGetId(row5[0]);
-                                    mealCategory.GlCode = Utils.SQLObjectGetString(row5[1]);
-                                    mealCategory.GlTotalCol4 = Utils.SQLObjectGetDecimal(row5[2]);
+                                    mealCategory.MealCatID = Utils.SQLObjectGetId(yearRow[0]);
+                                    mealCategory.GlCode = Utils.SQLObjectGetString(yearRow[1]);
+                                    mealCategory.GlTotalCol4 = Utils.SQLObjectGetDecimal(yearRow[2]);
                                     if (string.IsNullOrEmpty(mealCategory.GlCode))
                                         mealCategory.GlCode = "< Unspecified GL Code >";
-                                    DailyRevenueVSBudget.MealCategory mealCat1 = mealCategoryList.Find((Predicate<DailyRevenueVSBudget.MealCategory>)(RC =>
+                                    DailyRevenueVSBudget.MealCategory existingMealCategory = mealCategoryList.Find(RC =>
                                     {
                                         if (RC.MealCatID == mealCategory.MealCatID)
                                             return RC.GlCode == mealCategory.GlCode;
                                         return false;
                                     }
-                                    ));
-                                    if (mealCat1.MealCatID <= 0)
+                                    );
+                                    if (existingMealCategory.MealCatID <= 0)
                                     {
                                         mealCategoryList.Add(mealCategory);
                                     }
                                     else
                                     {
-                                        int index = mealCategoryList.IndexOf(mealCat1);
-                                        mealCat1.GlTotalCol4 += mealCategory.GlTotalCol4;
+                                        int index = mealCategoryList.IndexOf(existingMealCategory);
+                                        existingMealCategory.GlTotalCol4 += mealCategory.GlTotalCol4;
                                         mealCategoryList.RemoveAt(index);
-                                        mealCategoryList.Insert(index, mealCat1);
+                                        mealCategoryList.Insert(index, existingMealCategory);
                                     }
                                 }
-                                List<DailyRevenueVSBudget.MealCategory> list1 = mealCategoryList.OrderBy<DailyRevenueVSBudget.MealCategory, string>((Func<DailyRevenueVSBudget.MealCategory, string>)(o => o.GlCode)).ToList<DailyRevenueVSBudget.MealCategory>();
-                                string str4 = "";
-                                foreach (DailyRevenueVSBudget.MealCategory mealCategory in list1)
+                                List<DailyRevenueVSBudget.MealCategory> sortedMealCategories = mealCategoryList.OrderBy(o => o.GlCode).ToList();
+                                string currentGlCode = "";
+                                foreach (DailyRevenueVSBudget.MealCategory mealCategory in sortedMealCategories)
                                 {
-                                    if (str4 != mealCategory.GlCode)
+                                    if (currentGlCode != mealCategory.GlCode)
                                     {
-                                        str4 = mealCategory.GlCode;
+                                        currentGlCode = mealCategory.GlCode;
                                         this.mExcelView.setCellFontBold(this.mRow, 1);
                                         this.mExcelView.mergeAndAlign(this.mRow, 1, this.mRow, 4, HorizontalAlignment.Center, VerticalAlignment.Center);
                                         this.mExcelView.setCellValue(this.mRow, 1, (object)mealCategory.GlCode);
                                         this.mExcelView.setCellColor(this.mRow, 1, Color.FromArgb(201, 223, 236));
                                         ++this.mRow;
-                                        decimal num1g = new decimal();
-                                        decimal num2g = new decimal();
-                                        decimal num3g = new decimal();
-                                        foreach (DailyRevenueVSBudget.MealCategory item in list1)
+                                        decimal breakfastToday = new decimal();
+                                        decimal breakfastMonth = new decimal();
+                                        decimal breakfastYear = new decimal();
+                                        foreach (DailyRevenueVSBudget.MealCategory item in sortedMealCategories)
                                         {
                                             if (mealCategory.GlCode == item.GlCode && item.MealCatID == 1)
                                             {
-                                                num1g += item.GlTotalCol2;
-                                                num2g += item.GlTotalCol3;
-                                                num3g += item.GlTotalCol4;
+                                                breakfastToday += item.GlTotalCol2;
+                                                breakfastMonth += item.GlTotalCol3;
+                                                breakfastYear += item.GlTotalCol4;
                                             }
                                         }
                                         this.mExcelView.setCellValue(this.mRow, 1, (object)"Breakfast Revenue");
                                         this.mExcelView.setCellFormat(this.mRow, 2, this.mExcelView.getCurrencyFormat());
-                                        this.mExcelView.setCellValue(this.mRow, 2, (object)num1g);
+                                        this.mExcelView.setCellValue(this.mRow, 2, breakfastToday);
                                         this.mExcelView.setCellFormat(this.mRow, 3, this.mExcelView.getCurrencyFormat());
-                                        this.mExcelView.setCellValue(this.mRow, 3, (object)num2g);
+                                        this.mExcelView.setCellValue(this.mRow, 3, breakfastMonth);
                                         this.mExcelView.setCellFormat(this.mRow, 4, this.mExcelView.getCurrencyFormat());
-                                        this.mExcelView.setCellValue(this.mRow, 4, (object)num3g);
-                                        num1e1 += num1g;
-                                        num2e1 += num2g;
-                                        num3e1 += num3g;
+                                        this.mExcelView.setCellValue(this.mRow, 4, breakfastYear);
+                                        totalPOSProdToday += breakfastToday;
+                                        totalPOSProdMonth += breakfastMonth;
+                                        totalPOSProdYear += breakfastYear;
                                         ++this.mRow;
-                                        decimal num4g = new decimal();
-                                        decimal num5g = new decimal();
-                                        decimal num6g = new decimal();
-                                        foreach (DailyRevenueVSBudget.MealCategory item in list1)
+                                        decimal lunchToday = new decimal();
+                                        decimal lunchMonth = new decimal();
+                                        decimal lunchYear = new decimal();
+                                        foreach (DailyRevenueVSBudget.MealCategory item in sortedMealCategories)
                                         {
                                             if (mealCategory.GlCode == item.GlCode && item.MealCatID == 2)
                                             {
-                                                num4g += item.GlTotalCol2;
-                                                num5g += item.GlTotalCol3;
-                                                num6g += item.GlTotalCol4;
+                                                lunchToday += item.GlTotalCol2;
+                                                lunchMonth += item.GlTotalCol3;
+                                                lunchYear += item.GlTotalCol4;
                                             }
                                         }
                                         this.mExcelView.setCellValue(this.mRow, 1, (object)"Lunch Revenue");
                                         this.mExcelView.setCellFormat(this.mRow, 2, this.mExcelView.getCurrencyFormat());
-                                        this.mExcelView.setCellValue(this.mRow, 2, (object)num4g);
+                                        this.mExcelView.setCellValue(this.mRow, 2, lunchToday);
                                         this.mExcelView.setCellFormat(this.mRow, 3, this.mExcelView.getCurrencyFormat());
-                                        this.mExcelView.setCellValue(this.mRow, 3, (object)num5g);
+                                        this.mExcelView.setCellValue(this.mRow, 3, lunchMonth);
                                         this.mExcelView.setCellFormat(this.mRow, 4, this.mExcelView.getCurrencyFormat());
-                                        this.mExcelView.setCellValue(this.mRow, 4, (object)num6g);
-                                        num1e1 += num4g;
-                                        num2e1 += num5g;
-                                        num3e1 += num6g;
+                                        this.mExcelView.setCellValue(this.mRow, 4, lunchYear);
+                                        totalPOSProdToday += lunchToday;
+                                        totalPOSProdMonth += lunchMonth;
+                                        totalPOSProdYear += lunchYear;
                                         ++this.mRow;
-                                        decimal num7g = new decimal();
-                                        decimal num8g = new decimal();
-                                        decimal num9g = new decimal();
-                                        foreach (DailyRevenueVSBudget.MealCategory item in list1)
+                                        decimal dinnerToday = new decimal();
+                                        decimal dinnerMonth = new decimal();
+                                        decimal dinnerYear = new decimal();
+                                        foreach (DailyRevenueVSBudget.MealCategory item in sortedMealCategories)
                                         {
                                             if (mealCategory.GlCode == item.GlCode && item.MealCatID == 3)
                                             {
-                                                num7g += item.GlTotalCol2;
-                                                num8g += item.GlTotalCol3;
-                                                num9g += item.GlTotalCol4;
+                                                dinnerToday += item.GlTotalCol2;
+                                                dinnerMonth += item.GlTotalCol3;
+                                                dinnerYear += item.GlTotalCol4;
                                             }
                                         }
                                         this.mExcelView.setCellValue(this.mRow, 1, (object)"Dinner Revenue");
                                         this.mExcelView.setCellFormat(this.mRow, 2, this.mExcelView.getCurrencyFormat());
-                                        this.mExcelView.setCellValue(this.mRow, 2, (object)num7g);
+                                        this.mExcelView.setCellValue(this.mRow, 2, dinnerToday);
                                         this.mExcelView.setCellFormat(this.mRow, 3, this.mExcelView.getCurrencyFormat());
-                                        this.mExcelView.setCellValue(this.mRow, 3, (object)num8g);
+                                        this.mExcelView.setCellValue(this.mRow, 3, dinnerMonth);
                                         this.mExcelView.setCellFormat(this.mRow, 4, this.mExcelView.getCurrencyFormat());
-                                        this.mExcelView.setCellValue(this.mRow, 4, (object)num9g);
-                                        num1e1 += num7g;
-                                        num2e1 += num8g;
-                                        num3e1 += num9g;
+                                        this.mExcelView.setCellValue(this.mRow, 4, dinnerYear);
+                                        totalPOSProdToday += dinnerToday;
+                                        totalPOSProdMonth += dinnerMonth;
+                                        totalPOSProdYear += dinnerYear;
                                         ++this.mRow;
-                                        decimal num10g = new decimal();
-                                        decimal num11g = new decimal();
-                                        decimal num12g = new decimal();
-                                        foreach (DailyRevenueVSBudget.MealCategory item in list1)
+                                        decimal unspecifiedToday = new decimal();
+                                        decimal unspecifiedMonth = new decimal();
+                                        decimal unspecifiedYear = new decimal();
+                                        foreach (DailyRevenueVSBudget.MealCategory item in sortedMealCategories)
                                         {
                                             if (mealCategory.GlCode == item.GlCode && item.MealCatID <= 0)
                                             {
-                                                num10g += item.GlTotalCol2;
-                                                num11g += item.GlTotalCol3;
-                                                num12g += item.GlTotalCol4;
+                                                unspecifiedToday += item.GlTotalCol2;
+                                                unspecifiedMonth += item.GlTotalCol3;
+                                                unspecifiedYear += item.GlTotalCol4;
                                             }
                                         }
-                                        if (num10g + num11g + num12g != Decimal.Zero)
+                                        if (unspecifiedToday + unspecifiedMonth + unspecifiedYear != Decimal.Zero)
                                         {
                                             this.mExcelView.setCellValue(this.mRow, 1, (object)"< Unspecified Meal Category >");
                                             this.mExcelView.setCellFormat(this.mRow, 2, this.mExcelView.getCurrencyFormat());
-                                            this.mExcelView.setCellValue(this.mRow, 2, (object)num10g);
+                                            this.mExcelView.setCellValue(this.mRow, 2, unspecifiedToday);
                                             this.mExcelView.setCellFormat(this.mRow, 3, this.mExcelView.getCurrencyFormat());
-                                            this.mExcelView.setCellValue(this.mRow, 3, (object)num11g);
+                                            this.mExcelView.setCellValue(this.mRow, 3, unspecifiedMonth);
                                             this.mExcelView.setCellFormat(this.mRow, 4, this.mExcelView.getCurrencyFormat());
-                                            this.mExcelView.setCellValue(this.mRow, 4, (object)num12g);
-                                            num1e1 += num10g;
-                                            num2e1 += num11g;
-                                            num3e1 += num12g;
+                                            this.mExcelView.setCellValue(this.mRow, 4, unspecifiedYear);
+                                            totalPOSProdToday += unspecifiedToday;
+                                            totalPOSProdMonth += unspecifiedMonth;
+                                            totalPOSProdYear += unspecifiedYear;
                                             ++this.mRow;
                                         }
                                     }
@@ -1047,91 +1047,91 @@ namespace TorteBex.Revenue
                             else
                             {
                                 List<DailyRevenueVSBudget.RevCentre> revCentreList = new List<DailyRevenueVSBudget.RevCentre>();
-                                foreach (DataRow row3 in (InternalDataCollectionBase)dataSets[0].Tables[3].Rows)
+                                foreach (DataRow todayRow in dataSets[0].Tables[3].Rows)
                                 {
                                     DailyRevenueVSBudget.RevCentre revCentre = new DailyRevenueVSBudget.RevCentre();
-                                    revCentre.RCentreID = Utils.SQLObjectGetId(row3[0]);
-                                    revCentre.RCentre = Utils.SQLObjectGetString(row3[1]);
-                                    revCentre.GlCode = Utils.SQLObjectGetString(row3[2]);
-                                    revCentre.GlTotalCol2 = Utils.SQLObjectGetDecimal(row3[3]);
-                                    DailyRevenueVSBudget.RevCentre rCentre = revCentreList.Find((Predicate<DailyRevenueVSBudget.RevCentre>)(RC =>
+                                    revCentre.RCentreID = Utils.SQLObjectGetId(todayRow[0]);
+                                    revCentre.RCentre = Utils.SQLObjectGetString(todayRow[1]);
+                                    revCentre.GlCode = Utils.SQLObjectGetString(todayRow[2]);
+                                    revCentre.GlTotalCol2 = Utils.SQLObjectGetDecimal(todayRow[3]);
+                                    DailyRevenueVSBudget.RevCentre existingRevCentre = revCentreList.Find(RC =>
                                     {
                                         if (RC.RCentreID == revCentre.RCentreID)
                                             return RC.GlCode == revCentre.GlCode;
                                         return false;
                                     }
-                                    ));
-                                    if (string.IsNullOrEmpty(rCentre.RCentre))
+                                    );
+                                    if (string.IsNullOrEmpty(existingRevCentre.RCentre))
                                     {
                                         revCentreList.Add(revCentre);
                                     }
                                     else
                                     {
-                                        int index = revCentreList.IndexOf(rCentre);
-                                        rCentre.GlTotalCol2 += revCentre.GlTotalCol2;
+                                        int index = revCentreList.IndexOf(existingRevCentre);
+                                        existingRevCentre.GlTotalCol2 += revCentre.GlTotalCol2;
                                         revCentreList.RemoveAt(index);
-                                        revCentreList.Insert(index, rCentre);
+                                        revCentreList.Insert(index, existingRevCentre);
                                     }
                                 }
-                                foreach (DataRow row4 in (InternalDataCollectionBase)dataSets[1].Tables[3].Rows)
+                                foreach (DataRow monthRow in dataSets[1].Tables[3].Rows)
                                 {
                                     DailyRevenueVSBudget.RevCentre revCentre = new DailyRevenueVSBudget.RevCentre();
-                                    revCentre.RCentreID = Utils.SQLObjectGetId(row4[0]);
-                                    revCentre.RCentre = Utils.SQLObjectGetString(row4[1]);
-                                    revCentre.GlCode = Utils.SQLObjectGetString(row4[2]);
-                                    revCentre.GlTotalCol3 = Utils.SQLObjectGetDecimal(row4[3]);
-                                    DailyRevenueVSBudget.RevCentre rCentre = revCentreList.Find((Predicate<DailyRevenueVSBudget.RevCentre>)(RC =>
+                                    revCentre.RCentreID = Utils.SQLObjectGetId(monthRow[0]);
+                                    revCentre.RCentre = Utils.SQLObjectGetString(monthRow[1]);
+                                    revCentre.GlCode = Utils.SQLObjectGetString(monthRow[2]);
+                                    revCentre.GlTotalCol3 = Utils.SQLObjectGetDecimal(monthRow[3]);
+                                    DailyRevenueVSBudget.RevCentre existingRevCentre = revCentreList.Find(RC =>
                                     {
                                         if (RC.RCentreID == revCentre.RCentreID)
                                             return RC.GlCode == revCentre.GlCode;
                                         return false;
                                     }
-                                    ));
-                                    if (string.IsNullOrEmpty(rCentre.RCentre))
+                                    );
+                                    if (string.IsNullOrEmpty(existingRevCentre.RCentre))
                                     {
                                         revCentreList.Add(revCentre);
                                     }
                                     else
                                     {
-                                        int index = revCentreList.IndexOf(rCentre);
-                                        rCentre.GlTotalCol3 += revCentre.GlTotalCol3;
+                                        int index = revCentreList.IndexOf(existingRevCentre);
+                                        existingRevCentre.GlTotalCol3 += revCentre.GlTotalCol3;
                                         revCentreList.RemoveAt(index);
-                                        revCentreList.Insert(index, rCentre);
+                                        revCentreList.Insert(index, existingRevCentre);
                                     }
                                 }
-                                foreach (DataRow row5 in (InternalDataCollectionBase)dataSets[2].Tables[3].Rows)
+                                foreach (DataRow yearRow in dataSets[2].Tables[3].Rows)
                                 {
                                     DailyRevenueVSBudget.RevCentre revCentre = new DailyRevenueVSBudget.RevCentre();
-                                    revCentre.RCentreID = Utils.SQLObjectGetId(row5[0]);
-                                    revCentre.RCentre = Utils.SQLObjectGetString(row5[1]);
-                                    revCentre.GlCode = Utils.SQLObjectGetString(row5[2]);
-                                    revCentre.GlTotalCol4 = Utils.SQLObjectGetDecimal(row5[3]);
-                                    DailyRevenueVSBudget.RevCentre rCentre = revCentreList.Find((Predicate<DailyRevenueVSBudget.RevCentre>)(RC =>
+                                    revCentre.RCentreID = Utils.SQLObjectGetId(yearRow[0]);
+                                    revCentre.RCentre = Utils.SQLObjectGetString(yearRow[1]);
+                                    revCentre.GlCode = Utils.SQLObjectGetString(yearRow[2]);
+                                    revCentre.GlTotalCol4 = Utils.SQLObjectGetDecimal(yearRow[3]);
+                                    DailyRevenueVSBudget.RevCentre existingRevCentre = revCentreList.Find(RC =>
                                     {
                                         if (RC.RCentreID == revCentre.RCentreID)
                                             return RC.GlCode == revCentre.GlCode;
                                         return false;
                                     }
-                                    ));
-                                    if (string.IsNullOrEmpty(rCentre.RCentre))
+                                    );
+                                    if (string.IsNullOrEmpty(existingRevCentre.RCentre))
                                     {
                                         revCentreList.Add(revCentre);
                                     }
                                     else
                                     {
-                                        int index = revCentreList.IndexOf(rCentre);
-                                        rCentre.GlTotalCol4 += revCentre.GlTotalCol4;
+                                        int index = revCentreList.IndexOf(existingRevCentre);
+                                        existingRevCentre.GlTotalCol4 += revCentre.GlTotalCol4;
                                         revCentreList.RemoveAt(index);
-                                        revCentreList.Insert(index, rCentre);
+                                        revCentreList.Insert(index, existingRevCentre);
                                     }
                                 }
-                                List<DailyRevenueVSBudget.RevCentre> list1 = revCentreList.OrderBy<DailyRevenueVSBudget.RevCentre, string>((Func<DailyRevenueVSBudget.RevCentre, string>)(o => o.RCentre)).ToList<DailyRevenueVSBudget.RevCentre>();
-                                string str4 = "";
-                                foreach (DailyRevenueVSBudget.RevCentre revCentre in list1)
+                                List<DailyRevenueVSBudget.RevCentre> sortedRevCentres = revCentreList.OrderBy(o => o.RCentre).ToList();
+                                string currentRevCentre = "";
+                                foreach (DailyRevenueVSBudget.RevCentre revCentre in sortedRevCentres)
                                 {
-                                    if (str4 != revCentre.RCentre)
+                                    if (currentRevCentre != revCentre.RCentre)
                                     {
-                                        str4 = revCentre.RCentre;
+                                        currentRevCentre = revCentre.RCentre;
                                         this.mExcelView.setCellFontBold(this.mRow, 1);
                                         this.mExcelView.mergeAndAlign(this.mRow, 1, this.mRow, 4, HorizontalAlignment.Center, VerticalAlignment.Center);
                                         this.mExcelView.setCellValue(this.mRow, 1, (object)revCentre.RCentre);
@@ -1141,13 +1141,13 @@ namespace TorteBex.Revenue
                                     this.mExcelView.setCellValue(this.mRow, 1, (object)revCentre.GlCode);
                                     this.mExcelView.setCellFormat(this.mRow, 2, this.mExcelView.getCurrencyFormat());
                                     this.mExcelView.setCellValue(this.mRow, 2, (object)revCentre.GlTotalCol2);
-                                    num1e1 += revCentre.GlTotalCol2;
+                                    totalPOSProdToday += revCentre.GlTotalCol2;
                                     this.mExcelView.setCellFormat(this.mRow, 3, this.mExcelView.getCurrencyFormat());
                                     this.mExcelView.setCellValue(this.mRow, 3, (object)revCentre.GlTotalCol3);
-                                    num2e1 += revCentre.GlTotalCol3;
+                                    totalPOSProdMonth += revCentre.GlTotalCol3;
                                     this.mExcelView.setCellFormat(this.mRow, 4, this.mExcelView.getCurrencyFormat());
                                     this.mExcelView.setCellValue(this.mRow, 4, (object)revCentre.GlTotalCol4);
-                                    num3e1 += revCentre.GlTotalCol4;
+                                    totalPOSProdYear += revCentre.GlTotalCol4;
                                     ++this.mRow;
                                 }
                             }
@@ -1155,75 +1155,75 @@ namespace TorteBex.Revenue
                             this.mExcelView.setCellValue(this.mRow, 1, (object)"Total Product Revenue");
                             this.mExcelView.setCellColor(this.mRow, 1, Color.FromArgb(207, 236, 236));
                             this.mExcelView.setCellFormat(this.mRow, 2, this.mExcelView.getCurrencyFormat());
-                            this.mExcelView.setCellValue(this.mRow, 2, (object)num1e1);
+                            this.mExcelView.setCellValue(this.mRow, 2, totalPOSProdToday);
                             this.mExcelView.setCellColor(this.mRow, 2, Color.FromArgb(207, 236, 236));
                             this.mExcelView.setCellFormat(this.mRow, 3, this.mExcelView.getCurrencyFormat());
-                            this.mExcelView.setCellValue(this.mRow, 3, (object)num2e1);
+                            this.mExcelView.setCellValue(this.mRow, 3, totalPOSProdMonth);
                             this.mExcelView.setCellColor(this.mRow, 3, Color.FromArgb(207, 236, 236));
                             this.mExcelView.setCellFormat(this.mRow, 4, this.mExcelView.getCurrencyFormat());
-                            this.mExcelView.setCellValue(this.mRow, 4, (object)num3e1);
+                            this.mExcelView.setCellValue(this.mRow, 4, totalPOSProdYear);
                             this.mExcelView.setCellColor(this.mRow, 4, Color.FromArgb(207, 236, 236));
                             ++this.mRow;
                             this.mExcelView.setRowFontBold(this.mRow);
                             this.mExcelView.setCellValue(this.mRow, 1, (object)"Other Debtor Revenue");
                             this.mExcelView.setCellColor(this.mRow, 1, Color.FromArgb(207, 236, 236));
-                            decimal num2f1 = Utils.SQLObjectGetDecimal(dataSets[0].Tables[0].Rows[0][31]);
-                            num1b += num2f1;
+                            decimal otherDebtorToday = Utils.SQLObjectGetDecimal(dataSets[0].Tables[0].Rows[0][31]);
+                            totalDebtorToday += otherDebtorToday;
                             this.mExcelView.setCellFormat(this.mRow, 2, this.mExcelView.getCurrencyFormat());
-                            this.mExcelView.setCellValue(this.mRow, 2, (object)num2f1);
+                            this.mExcelView.setCellValue(this.mRow, 2, otherDebtorToday);
                             this.mExcelView.setCellColor(this.mRow, 2, Color.FromArgb(207, 236, 236));
-                            decimal num3f1 = Utils.SQLObjectGetDecimal(dataSets[1].Tables[0].Rows[0][31]);
-                            num2b += num3f1;
+                            decimal otherDebtorMonth = Utils.SQLObjectGetDecimal(dataSets[1].Tables[0].Rows[0][31]);
+                            totalDebtorMonth += otherDebtorMonth;
                             this.mExcelView.setCellFormat(this.mRow, 3, this.mExcelView.getCurrencyFormat());
-                            this.mExcelView.setCellValue(this.mRow, 3, (object)num3f1);
+                            this.mExcelView.setCellValue(this.mRow, 3, otherDebtorMonth);
                             this.mExcelView.setCellColor(this.mRow, 3, Color.FromArgb(207, 236, 236));
-                            decimal num4f1 = Utils.SQLObjectGetDecimal(dataSets[2].Tables[0].Rows[0][31]);
-                            num3b += num4f1;
+                            decimal otherDebtorYear = Utils.SQLObjectGetDecimal(dataSets[2].Tables[0].Rows[0][31]);
+                            totalDebtorYear += otherDebtorYear;
                             this.mExcelView.setCellFormat(this.mRow, 4, this.mExcelView.getCurrencyFormat());
-                            this.mExcelView.setCellValue(this.mRow, 4, (object)num4f1);
+                            this.mExcelView.setCellValue(this.mRow, 4, otherDebtorYear);
                             this.mExcelView.setCellColor(this.mRow, 4, Color.FromArgb(207, 236, 236));
                             ++this.mRow;
                             if (GarletorCache.Levies != null)
                             {
-                                bool flag2 = false;
+                                bool hasLevies = false;
                                 for (int index = 0; index < GarletorCache.Levies.Count; ++index)
                                 {
-                                    decimal num5 = new decimal();
-                                    decimal num6 = new decimal();
-                                    decimal num7 = new decimal();
+                                    decimal levyToday = new decimal();
+                                    decimal levyMonth = new decimal();
+                                    decimal levyYear = new decimal();
                                     int mLevyId = GarletorCache.Levies[index].mLevyID;
-                                    foreach (DataRow row3 in (InternalDataCollectionBase)dataSets[0].Tables[1].Rows)
+                                    foreach (DataRow todayRow in dataSets[0].Tables[1].Rows)
                                     {
-                                        if (mLevyId == Utils.SQLObjectGetId(row3[0]))
+                                        if (mLevyId == Utils.SQLObjectGetId(todayRow[0]))
                                         {
-                                            num5 = Utils.SQLObjectGetDecimal(row3[1]);
-                                            num1c += num5;
+                                            levyToday = Utils.SQLObjectGetDecimal(todayRow[1]);
+                                            totalLevyToday += levyToday;
                                             break;
                                         }
                                     }
-                                    foreach (DataRow row4 in (InternalDataCollectionBase)dataSets[1].Tables[1].Rows)
+                                    foreach (DataRow monthRow in dataSets[1].Tables[1].Rows)
                                     {
-                                        if (mLevyId == Utils.SQLObjectGetId(row4[0]))
+                                        if (mLevyId == Utils.SQLObjectGetId(monthRow[0]))
                                         {
-                                            num6 = Utils.SQLObjectGetDecimal(row4[1]);
-                                            num2c += num6;
+                                            levyMonth = Utils.SQLObjectGetDecimal(monthRow[1]);
+                                            totalLevyMonth += levyMonth;
                                             break;
                                         }
                                     }
-                                    foreach (DataRow row5 in (InternalDataCollectionBase)dataSets[2].Tables[1].Rows)
+                                    foreach (DataRow yearRow in dataSets[2].Tables[1].Rows)
                                     {
-                                        if (mLevyId == Utils.SQLObjectGetId(row5[0]))
+                                        if (mLevyId == Utils.SQLObjectGetId(yearRow[0]))
                                         {
-                                            num7 = Utils.SQLObjectGetDecimal(row5[1]);
-                                            num3c += num7;
+                                            levyYear = Utils.SQLObjectGetDecimal(yearRow[1]);
+                                            totalLevyYear += levyYear;
                                             break;
                                         }
                                     }
-                                    if (num5 + num6 + num7 != Decimal.Zero)
+                                    if (levyToday + levyMonth + levyYear != Decimal.Zero)
                                     {
-                                        if (!flag2)
+                                        if (!hasLevies)
                                         {
-                                            flag2 = true;
+                                            hasLevies = true;
                                             this.mExcelView.setCellFontBold(this.mRow, 1);
                                             this.mExcelView.mergeAndAlign(this.mRow, 1, this.mRow, 4, HorizontalAlignment.Center, VerticalAlignment.Center);
                                             this.mExcelView.setCellValue(this.mRow, 1, (object)"Levies");
@@ -1232,27 +1232,27 @@ namespace TorteBex.Revenue
                                         }
                                         this.mExcelView.setCellValue(this.mRow, 1, (object)GarletorCache.Levies[index].mName);
                                         this.mExcelView.setCellFormat(this.mRow, 2, this.mExcelView.getCurrencyFormat());
-                                        this.mExcelView.setCellValue(this.mRow, 2, (object)num5);
+                                        this.mExcelView.setCellValue(this.mRow, 2, levyToday);
                                         this.mExcelView.setCellFormat(this.mRow, 3, this.mExcelView.getCurrencyFormat());
-                                        this.mExcelView.setCellValue(this.mRow, 3, (object)num6);
+                                        this.mExcelView.setCellValue(this.mRow, 3, levyMonth);
                                         this.mExcelView.setCellFormat(this.mRow, 4, this.mExcelView.getCurrencyFormat());
-                                        this.mExcelView.setCellValue(this.mRow, 4, (object)num7);
+                                        this.mExcelView.setCellValue(this.mRow, 4, levyYear);
                                         ++this.mRow;
                                     }
                                 }
-                                if (flag2)
+                                if (hasLevies)
                                 {
                                     this.mExcelView.setRowFontBold(this.mRow);
                                     this.mExcelView.setCellValue(this.mRow, 1, (object)"Total Levies");
                                     this.mExcelView.setCellColor(this.mRow, 1, Color.FromArgb(207, 236, 236));
                                     this.mExcelView.setCellFormat(this.mRow, 2, this.mExcelView.getCurrencyFormat());
-                                    this.mExcelView.setCellValue(this.mRow, 2, (object)num1c);
+                                    this.mExcelView.setCellValue(this.mRow, 2, totalLevyToday);
                                     this.mExcelView.setCellColor(this.mRow, 2, Color.FromArgb(207, 236, 236));
                                     this.mExcelView.setCellFormat(this.mRow, 3, this.mExcelView.getCurrencyFormat());
-                                    this.mExcelView.setCellValue(this.mRow, 3, (object)num2c);
+                                    this.mExcelView.setCellValue(this.mRow, 3, totalLevyMonth);
                                     this.mExcelView.setCellColor(this.mRow, 3, Color.FromArgb(207, 236, 236));
                                     this.mExcelView.setCellFormat(this.mRow, 4, this.mExcelView.getCurrencyFormat());
-                                    this.mExcelView.setCellValue(this.mRow, 4, (object)num3c);
+                                    this.mExcelView.setCellValue(this.mRow, 4, totalLevyYear);
                                     this.mExcelView.setCellColor(this.mRow, 4, Color.FromArgb(207, 236, 236));
                                     ++this.mRow;
                                 }
@@ -1261,28 +1261,28 @@ namespace TorteBex.Revenue
                             DailyRevenueVSBudget.reportInfo reportInfo = new DailyRevenueVSBudget.reportInfo();
                             reportInfo.Col = 2;
                             reportInfo.TotalsStart = mRow;
-                            reportInfo.HasConference = flag;
+                            reportInfo.HasConference = hasConference;
                             reportInfo.AfterOtherAccomRow = totalAccomRow;
                             reportInfo.Data = dataSets[0].Tables[0].Rows[0];
                             reportInfo.DaysInMonth = daysInMonth;
-                            reportInfo.TotalLevy = num1c;
-                            reportInfo.TotalDebtor = num1b;
-                            reportInfo.TotalPOSProd = num1e1;
-                            reportInfo.TotalOtherAccom = num1a;
+                            reportInfo.TotalLevy = totalLevyToday;
+                            reportInfo.TotalDebtor = totalDebtorToday;
+                            reportInfo.TotalPOSProd = totalPOSProdToday;
+                            reportInfo.TotalOtherAccom = totalOtherAccomToday;
                             this.packDataPeriod(reportInfo, pDailyRevenueDetails);
                             reportInfo.Col = 3;
                             reportInfo.Data = dataSets[1].Tables[0].Rows[0];
-                            reportInfo.TotalLevy = num2c;
-                            reportInfo.TotalDebtor = num2b;
-                            reportInfo.TotalPOSProd = num2e1;
-                            reportInfo.TotalOtherAccom = num2a;
+                            reportInfo.TotalLevy = totalLevyMonth;
+                            reportInfo.TotalDebtor = totalDebtorMonth;
+                            reportInfo.TotalPOSProd = totalPOSProdMonth;
+                            reportInfo.TotalOtherAccom = totalOtherAccomMonth;
                             this.packDataPeriod(reportInfo, pDailyRevenueDetails);
                             reportInfo.Col = 4;
                             reportInfo.Data = dataSets[2].Tables[0].Rows[0];
-                            reportInfo.TotalLevy = num3c;
-                            reportInfo.TotalDebtor = num3b;
-                            reportInfo.TotalPOSProd = num3e1;
-                            reportInfo.TotalOtherAccom = num3a;
+                            reportInfo.TotalLevy = totalLevyYear;
+                            reportInfo.TotalDebtor = totalDebtorYear;
+                            reportInfo.TotalPOSProd = totalPOSProdYear;
+                            reportInfo.TotalOtherAccom = totalOtherAccomYear;
                             this.packDataPeriod(reportInfo, pDailyRevenueDetails);
                             this.mExcelView.setBordersThin(1, 1, this.mRow, 4, Color.Black, ClosedXML.BorderSide.All);
                         }
@@ -1293,7 +1293,7 @@ namespace TorteBex.Revenue
             {
                 throw new Exception(ex.Message, ex);
             }
-            return ReportConverter.Converter.ConvertFromExcel(this.mExcelView, "Daily Revenue vs Budget by Revenue Centre - Day-end # " + selectedDayEnd.ReconID.ToString(), (List<string>)list, selectedDayEnd.CloseDate, selectedDayEnd.CloseDate);
+            return ReportConverter.Converter.ConvertFromExcel(this.mExcelView, "Daily Revenue vs Budget by Revenue Centre - Day-end # " + selectedDayEnd.ReconID.ToString(), descriptionList, selectedDayEnd.CloseDate, selectedDayEnd.CloseDate);
         }
 
         private void packDataPeriod(
@@ -1302,41 +1302,41 @@ namespace TorteBex.Revenue
         {
             this.mRow = 3;
             this.mCol = pReportInfo.Col;
-            decimal num1 = new decimal();
-            decimal num2 = new decimal();
-            decimal num3 = new decimal();
-            decimal num4 = new decimal();
+            decimal totalAccom = new decimal();
+            decimal totalHourly = new decimal();
+            decimal totalConference = new decimal();
+            decimal grandTotal = new decimal();
             this.mExcelView.setCellValue(this.mRow, this.mCol, (object)Utils.SQLGetObjectZeroId(pReportInfo.Data[0]));
             ++this.mRow;
-            decimal decimal1 = Utils.SQLObjectGetDecimal(pReportInfo.Data[1]);
+            decimal accomRevenue = Utils.SQLObjectGetDecimal(pReportInfo.Data[1]);
             this.mExcelView.setCellFormat(this.mRow, this.mCol, this.mExcelView.getCurrencyFormat());
-            this.mExcelView.setCellValue(this.mRow, this.mCol, (object)decimal1);
+            this.mExcelView.setCellValue(this.mRow, this.mCol, accomRevenue);
             ++this.mRow;
-            decimal decimal2 = Utils.SQLObjectGetDecimal(pReportInfo.Data[2]);
-            decimal decimal3 = Utils.SQLObjectGetDecimal(pReportInfo.Data[3]);
+            decimal accomBudget = Utils.SQLObjectGetDecimal(pReportInfo.Data[2]);
+            decimal confBudget = Utils.SQLObjectGetDecimal(pReportInfo.Data[3]);
             switch (this.mCol)
             {
                 case 2:
                     this.mExcelView.setCellFormat(this.mRow, this.mCol, this.mExcelView.getCurrencyFormat());
-                    this.mExcelView.setCellValue(this.mRow, this.mCol, (object)(decimal2 / (decimal)pReportInfo.DaysInMonth));
+                    this.mExcelView.setCellValue(this.mRow, this.mCol, (accomBudget / (decimal)pReportInfo.DaysInMonth));
                     ++this.mRow;
                     ++this.mRow;
                     break;
                 case 3:
                     this.mExcelView.setCellFormat(this.mRow, this.mCol, this.mExcelView.getCurrencyFormat());
-                    this.mExcelView.setCellValue(this.mRow, this.mCol, (object)decimal2);
+                    this.mExcelView.setCellValue(this.mRow, this.mCol, accomBudget);
                     ++this.mRow;
                     this.mExcelView.setCellFormat(this.mRow, this.mCol, this.mExcelView.getCurrencyFormat());
-                    this.mExcelView.setCellValue(this.mRow, this.mCol, (object)(decimal1 - decimal2));
+                    this.mExcelView.setCellValue(this.mRow, this.mCol, (accomRevenue - accomBudget));
                     ++this.mRow;
                     break;
                 case 4:
-                    decimal num5 = decimal2 * new decimal(12);
+                    decimal accomYearBudget = accomBudget * new decimal(12);
                     this.mExcelView.setCellFormat(this.mRow, this.mCol, this.mExcelView.getCurrencyFormat());
-                    this.mExcelView.setCellValue(this.mRow, this.mCol, (object)num5);
+                    this.mExcelView.setCellValue(this.mRow, this.mCol, accomYearBudget);
                     ++this.mRow;
                     this.mExcelView.setCellFormat(this.mRow, this.mCol, this.mExcelView.getCurrencyFormat());
-                    this.mExcelView.setCellValue(this.mRow, this.mCol, (object)(decimal1 - num5));
+                    this.mExcelView.setCellValue(this.mRow, this.mCol, (accomRevenue - accomYearBudget));
                     ++this.mRow;
                     break;
             }
@@ -1388,9 +1388,9 @@ namespace TorteBex.Revenue
             this.mExcelView.setCellValue(this.mRow, this.mCol, (object)Utils.SQLObjectGetDecimal(pReportInfo.Data[18]));
             ++this.mRow;
             this.mRow = pReportInfo.AfterOtherAccomRow;
-            num1 = decimal1 + pReportInfo.TotalOtherAccom;
+            totalAccom = accomRevenue + pReportInfo.TotalOtherAccom;
             this.mExcelView.setCellFormat(this.mRow, this.mCol, this.mExcelView.getCurrencyFormat());
-            this.mExcelView.setCellValue(this.mRow, this.mCol, (object)num1);
+            this.mExcelView.setCellValue(this.mRow, this.mCol, totalAccom);
             this.mExcelView.setCellColor(this.mRow, this.mCol, Color.FromArgb(207, 236, 236));
             ++this.mRow;
             if (pDailyRevenueDetails.IncludeHourly)
@@ -1408,42 +1408,42 @@ namespace TorteBex.Revenue
                 this.mExcelView.setCellFormat(this.mRow, this.mCol, this.mExcelView.getCurrencyFormat());
                 this.mExcelView.setCellValue(this.mRow, this.mCol, (object)Utils.SQLObjectGetDecimal(pReportInfo.Data[24]));
                 ++this.mRow;
-                num2 = Utils.SQLObjectGetDecimal(pReportInfo.Data[25]);
+                totalHourly = Utils.SQLObjectGetDecimal(pReportInfo.Data[25]);
                 this.mExcelView.setCellFormat(this.mRow, this.mCol, this.mExcelView.getCurrencyFormat());
-                this.mExcelView.setCellValue(this.mRow, this.mCol, (object)num2);
+                this.mExcelView.setCellValue(this.mRow, this.mCol, totalHourly);
                 this.mExcelView.setCellColor(this.mRow, this.mCol, Color.FromArgb(207, 236, 236));
                 ++this.mRow;
             }
             if (pReportInfo.HasConference)
             {
                 ++this.mRow;
-                decimal decimal4 = Utils.SQLObjectGetDecimal(pReportInfo.Data[26]);
+                decimal venueHire = Utils.SQLObjectGetDecimal(pReportInfo.Data[26]);
                 this.mExcelView.setCellFormat(this.mRow, this.mCol, this.mExcelView.getCurrencyFormat());
-                this.mExcelView.setCellValue(this.mRow, this.mCol, (object)decimal4);
+                this.mExcelView.setCellValue(this.mRow, this.mCol, venueHire);
                 ++this.mRow;
                 switch (this.mCol)
                 {
                     case 2:
                         this.mExcelView.setCellFormat(this.mRow, this.mCol, this.mExcelView.getCurrencyFormat());
-                        this.mExcelView.setCellValue(this.mRow, this.mCol, (object)(decimal3 / (decimal)pReportInfo.DaysInMonth));
+                        this.mExcelView.setCellValue(this.mRow, this.mCol, (confBudget / (decimal)pReportInfo.DaysInMonth));
                         ++this.mRow;
                         ++this.mRow;
                         break;
                     case 3:
                         this.mExcelView.setCellFormat(this.mRow, this.mCol, this.mExcelView.getCurrencyFormat());
-                        this.mExcelView.setCellValue(this.mRow, this.mCol, (object)decimal3);
+                        this.mExcelView.setCellValue(this.mRow, this.mCol, confBudget);
                         ++this.mRow;
                         this.mExcelView.setCellFormat(this.mRow, this.mCol, this.mExcelView.getCurrencyFormat());
-                        this.mExcelView.setCellValue(this.mRow, this.mCol, (object)(decimal4 - decimal3));
+                        this.mExcelView.setCellValue(this.mRow, this.mCol, (venueHire - confBudget));
                         ++this.mRow;
                         break;
                     case 4:
-                        decimal num5 = decimal3 * new decimal(12);
+                        decimal confYearBudget = confBudget * new decimal(12);
                         this.mExcelView.setCellFormat(this.mRow, this.mCol, this.mExcelView.getCurrencyFormat());
-                        this.mExcelView.setCellValue(this.mRow, this.mCol, (object)num5);
+                        this.mExcelView.setCellValue(this.mRow, this.mCol, confYearBudget);
                         ++this.mRow;
                         this.mExcelView.setCellFormat(this.mRow, this.mCol, this.mExcelView.getCurrencyFormat());
-                        this.mExcelView.setCellValue(this.mRow, this.mCol, (object)(decimal4 - num5));
+                        this.mExcelView.setCellValue(this.mRow, this.mCol, (venueHire - confYearBudget));
                         ++this.mRow;
                         break;
                 }
@@ -1455,9 +1455,9 @@ namespace TorteBex.Revenue
                 this.mExcelView.setCellFormat(this.mRow, this.mCol, this.mExcelView.getCurrencyFormat());
                 this.mExcelView.setCellValue(this.mRow, this.mCol, (object)Utils.SQLObjectGetDecimal(pReportInfo.Data[29]));
                 ++this.mRow;
-                num3 = Utils.SQLObjectGetDecimal(pReportInfo.Data[30]);
+                totalConference = Utils.SQLObjectGetDecimal(pReportInfo.Data[30]);
                 this.mExcelView.setCellFormat(this.mRow, this.mCol, this.mExcelView.getCurrencyFormat());
-                this.mExcelView.setCellValue(this.mRow, this.mCol, (object)num3);
+                this.mExcelView.setCellValue(this.mRow, this.mCol, totalConference);
                 this.mExcelView.setCellColor(this.mRow, this.mCol, Color.FromArgb(207, 236, 236));
                 ++this.mRow;
             }
@@ -1476,9 +1476,9 @@ namespace TorteBex.Revenue
                 this.mExcelView.setCellValue(this.mRow, 1, (object)"Grand Total (Excl. levies)");
                 this.mExcelView.setCellColor(this.mRow, 1, Color.FromArgb(207, 236, 236));
             }
-            num4 = num1 + num2 + num3 + pReportInfo.TotalPOSProd + pReportInfo.TotalDebtor;
+            grandTotal = totalAccom + totalHourly + totalConference + pReportInfo.TotalPOSProd + pReportInfo.TotalDebtor;
             this.mExcelView.setCellFormat(this.mRow, this.mCol, this.mExcelView.getCurrencyFormat());
-            this.mExcelView.setCellValue(this.mRow, this.mCol, (object)num4);
+            this.mExcelView.setCellValue(this.mRow, this.mCol, grandTotal);
             this.mExcelView.setCellColor(this.mRow, this.mCol, Color.FromArgb(207, 236, 236));
             ++this.mRow;
             if (this.mCol == 2)
@@ -1488,7 +1488,7 @@ namespace TorteBex.Revenue
                 this.mExcelView.setCellColor(this.mRow, 1, Color.FromArgb(207, 236, 236));
             }
             this.mExcelView.setCellFormat(this.mRow, this.mCol, this.mExcelView.getCurrencyFormat());
-            this.mExcelView.setCellValue(this.mRow, this.mCol, (object)(num4 + pReportInfo.TotalLevy));
+            this.mExcelView.setCellValue(this.mRow, this.mCol, (grandTotal + pReportInfo.TotalLevy));
             this.mExcelView.setCellColor(this.mRow, this.mCol, Color.FromArgb(207, 236, 236));
             ++this.mRow;
         }
@@ -1496,18 +1496,18 @@ namespace TorteBex.Revenue
         public List<DailyRevenueVSBudget.DayEndDetails> LoadDayEnds()
         {
             this.mDayEnds = new List<DailyRevenueVSBudget.DayEndDetails>();
-            DataTable dataSetTable = HelperClass.GetDataSetTable(HelperClass.GetDataSet1("SELECT SalesReconID,SalesReconDate,DayEndTotal,(SELECT SdUsers.Username FROM SdUsers (NOLOCK) WHERE SdUsers.UserID=SdSalesRecon.CreatedUserID),CreatedDate FROM SdSalesRecon (NOLOCK) WHERE SalesReconID > 0 ORDER BY SalesReconID DESC", ""));
-            if (dataSetTable.Rows.Count > 0)
+            DataTable dayEndsTable = HelperClass.GetDataSetTable(HelperClass.GetDataSet1("SELECT SalesReconID,SalesReconDate,DayEndTotal,(SELECT SdUsers.Username FROM SdUsers (NOLOCK) WHERE SdUsers.UserID=SdSalesRecon.CreatedUserID),CreatedDate FROM SdSalesRecon (NOLOCK) WHERE SalesReconID > 0 ORDER BY SalesReconID DESC", ""));
+            if (dayEndsTable.Rows.Count > 0)
             {
-                foreach (DataRow row in (InternalDataCollectionBase)dataSetTable.Rows)
+                foreach (DataRow row in dayEndsTable.Rows)
                 {
                     int reconID = Utils.SQLObjectGetId(row[0]);
-                    string str = reconID.ToString() + " - " + Utils.SQLObjectGetDateTime(row[1]).ToString("dd/MM/yyyy HH:mm:ss");
+                    string description = reconID.ToString() + " - " + Utils.SQLObjectGetDateTime(row[1]).ToString("dd/MM/yyyy HH:mm:ss");
                     this.mDayEnds.Add(new DailyRevenueVSBudget.DayEndDetails()
                     {
                         CloseDate = Utils.SQLObjectGetDateTime(row[1]),
                         ReconID = reconID,
-                        Description = str
+                        Description = description
                     });
                 }
             }
@@ -1516,19 +1516,19 @@ namespace TorteBex.Revenue
 
         public List<DailyRevenueVSBudget.DayEndDetails> LoadDayEnds(int pActiveDayEndID)
         {
-            DataTable dataSetTable = HelperClass.GetDataSetTable(HelperClass.GetDataSet1("SELECT SalesReconID,SalesReconDate,DayEndTotal,(SELECT SdUsers.Username FROM SdUsers (NOLOCK) WHERE SdUsers.UserID=SdSalesRecon.CreatedUserID),CreatedDate FROM SdSalesRecon (NOLOCK) WHERE SalesReconID > 0 ORDER BY SalesReconID DESC", ""));
-            if (dataSetTable.Rows.Count > 0)
+            DataTable dayEndsTable = HelperClass.GetDataSetTable(HelperClass.GetDataSet1("SELECT SalesReconID,SalesReconDate,DayEndTotal,(SELECT SdUsers.Username FROM SdUsers (NOLOCK) WHERE SdUsers.UserID=SdSalesRecon.CreatedUserID),CreatedDate FROM SdSalesRecon (NOLOCK) WHERE SalesReconID > 0 ORDER BY SalesReconID DESC", ""));
+            if (dayEndsTable.Rows.Count > 0)
             {
                 this.mDayEnds = new List<DailyRevenueVSBudget.DayEndDetails>();
-                foreach (DataRow row in (InternalDataCollectionBase)dataSetTable.Rows)
+                foreach (DataRow row in dayEndsTable.Rows)
                 {
                     int reconID = Utils.SQLObjectGetId(row[0]);
-                    string str = reconID.ToString() + " - " + Utils.SQLObjectGetDateTime(row[1]).ToString("dd/MM/yyyy HH:mm:ss");
+                    string description = reconID.ToString() + " - " + Utils.SQLObjectGetDateTime(row[1]).ToString("dd/MM/yyyy HH:mm:ss");
                     this.mDayEnds.Add(new DailyRevenueVSBudget.DayEndDetails()
                     {
                         CloseDate = Utils.SQLObjectGetDateTime(row[1]),
                         ReconID = reconID,
-                        Description = str
+                        Description = description
                     });
                 }
             }
@@ -1537,72 +1537,72 @@ namespace TorteBex.Revenue
 
         private DailyRevenueVSBudget.DayEndDetails getSelectedDayEnd(int pActiveDayEndID)
         {
-            if (GarletorCache.ListIsNullOrEmpty<DailyRevenueVSBudget.DayEndDetails>((IList<DailyRevenueVSBudget.DayEndDetails>)this.mDayEnds))
+            if (GarletorCache.ListIsNullOrEmpty(this.mDayEnds))
                 return new DailyRevenueVSBudget.DayEndDetails();
-            return this.mDayEnds.First<DailyRevenueVSBudget.DayEndDetails>((Func<DailyRevenueVSBudget.DayEndDetails, bool>)(D => D.ReconID == pActiveDayEndID));
+            return this.mDayEnds.First(D => D.ReconID == pActiveDayEndID);
         }
 
         private DailyRevenueVSBudget.DayEndDetails getPreviousDayEnd(
           int pActiveDayEndID,
           DailyRevenueVSBudget.TimeFrameEnum pTimeFrame)
         {
-            if (GarletorCache.ListIsNullOrEmpty<DailyRevenueVSBudget.DayEndDetails>((IList<DailyRevenueVSBudget.DayEndDetails>)this.mDayEnds))
+            if (GarletorCache.ListIsNullOrEmpty(this.mDayEnds))
                 return new DailyRevenueVSBudget.DayEndDetails();
-            DailyRevenueVSBudget.DayEndDetails dayEndDetails1 = new DailyRevenueVSBudget.DayEndDetails();
-            DailyRevenueVSBudget.DayEndDetails SelectedDayEnd = this.mDayEnds.First<DailyRevenueVSBudget.DayEndDetails>((Func<DailyRevenueVSBudget.DayEndDetails, bool>)(D => D.ReconID == pActiveDayEndID));
+            DailyRevenueVSBudget.DayEndDetails previousDayEnd = new DailyRevenueVSBudget.DayEndDetails();
+            DailyRevenueVSBudget.DayEndDetails SelectedDayEnd = this.mDayEnds.First(D => D.ReconID == pActiveDayEndID);
             switch (pTimeFrame)
             {
                 case DailyRevenueVSBudget.TimeFrameEnum.Day:
-                    dayEndDetails1 = this.mDayEnds.OrderByDescending<DailyRevenueVSBudget.DayEndDetails, int>((Func<DailyRevenueVSBudget.DayEndDetails, int>)(D => D.ReconID)).FirstOrDefault<DailyRevenueVSBudget.DayEndDetails>((Func<DailyRevenueVSBudget.DayEndDetails, bool>)(D => D.ReconID < SelectedDayEnd.ReconID));
+                    previousDayEnd = this.mDayEnds.OrderByDescending(D => D.ReconID).FirstOrDefault(D => D.ReconID < SelectedDayEnd.ReconID);
                     break;
                 case DailyRevenueVSBudget.TimeFrameEnum.Month:
-                    dayEndDetails1 = this.mDayEnds.OrderByDescending<DailyRevenueVSBudget.DayEndDetails, int>((Func<DailyRevenueVSBudget.DayEndDetails, int>)(D => D.ReconID)).FirstOrDefault<DailyRevenueVSBudget.DayEndDetails>((Func<DailyRevenueVSBudget.DayEndDetails, bool>)(D =>
+                    previousDayEnd = this.mDayEnds.OrderByDescending(D => D.ReconID).FirstOrDefault(D =>
                     {
                         if (D.ReconID < SelectedDayEnd.ReconID && D.CloseDate.Month == SelectedDayEnd.CloseDate.Month)
                             return D.CloseDate.Day == 1;
                         return false;
                     }
-                    ));
+                    );
                     break;
                 case DailyRevenueVSBudget.TimeFrameEnum.Year:
-                    dayEndDetails1 = this.mDayEnds.OrderByDescending<DailyRevenueVSBudget.DayEndDetails, int>((Func<DailyRevenueVSBudget.DayEndDetails, int>)(D => D.ReconID)).FirstOrDefault<DailyRevenueVSBudget.DayEndDetails>((Func<DailyRevenueVSBudget.DayEndDetails, bool>)(D =>
+                    previousDayEnd = this.mDayEnds.OrderByDescending(D => D.ReconID).FirstOrDefault(D =>
                     {
                         if (D.ReconID < SelectedDayEnd.ReconID && D.CloseDate.Year == SelectedDayEnd.CloseDate.Year && D.CloseDate.Month == 1)
                             return D.CloseDate.Day == 1;
                         return false;
                     }
-                    ));
+                    );
                     break;
             }
-            if (dayEndDetails1.ReconID <= 0)
-                dayEndDetails1 = this.mDayEnds.OrderBy<DailyRevenueVSBudget.DayEndDetails, int>((Func<DailyRevenueVSBudget.DayEndDetails, int>)(D => D.ReconID)).FirstOrDefault<DailyRevenueVSBudget.DayEndDetails>((Func<DailyRevenueVSBudget.DayEndDetails, bool>)(D => D.ReconID < SelectedDayEnd.ReconID));
-            return dayEndDetails1;
+            if (previousDayEnd.ReconID <= 0)
+                previousDayEnd = this.mDayEnds.OrderBy(D => D.ReconID).FirstOrDefault(D => D.ReconID < SelectedDayEnd.ReconID);
+            return previousDayEnd;
         }
 
         private List<DailyRevenueVSBudget.GlCodes> getAllGLCodes(int pActiveDayEndID)
         {
-            List<DailyRevenueVSBudget.GlCodes> list1 = new List<DailyRevenueVSBudget.GlCodes>();
+            List<DailyRevenueVSBudget.GlCodes> allGlCodes = new List<DailyRevenueVSBudget.GlCodes>();
             try
             {
-                list1 = this.getGlCodes(pActiveDayEndID, DailyRevenueVSBudget.TimeFrameEnum.Day).GroupBy<DailyRevenueVSBudget.GlCodes, string>((Func<DailyRevenueVSBudget.GlCodes, string>)(x => x.GlCode)).Select<IGrouping<string, DailyRevenueVSBudget.GlCodes>, DailyRevenueVSBudget.GlCodes>((Func<IGrouping<string, DailyRevenueVSBudget.GlCodes>, DailyRevenueVSBudget.GlCodes>)(x => x.First<DailyRevenueVSBudget.GlCodes>())).ToList<DailyRevenueVSBudget.GlCodes>();
+                allGlCodes = this.getGlCodes(pActiveDayEndID, DailyRevenueVSBudget.TimeFrameEnum.Day).GroupBy(x => x.GlCode).Select(x => x.First()).ToList();
                 foreach (DailyRevenueVSBudget.GlCodes glCodes in this.getGlCodes(pActiveDayEndID, DailyRevenueVSBudget.TimeFrameEnum.Month))
                 {
                     DailyRevenueVSBudget.GlCodes M = glCodes;
-                    if (list1.FindIndex((Predicate<DailyRevenueVSBudget.GlCodes>)(G => G.GlCode == M.GlCode)) <= -1)
-                        list1.Add(M);
+                    if (allGlCodes.FindIndex(G => G.GlCode == M.GlCode) <= -1)
+                        allGlCodes.Add(M);
                 }
                 foreach (DailyRevenueVSBudget.GlCodes glCodes in this.getGlCodes(pActiveDayEndID, DailyRevenueVSBudget.TimeFrameEnum.Year))
                 {
                     DailyRevenueVSBudget.GlCodes Y = glCodes;
-                    if (list1.FindIndex((Predicate<DailyRevenueVSBudget.GlCodes>)(G => G.GlCode == Y.GlCode)) <= -1)
-                        list1.Add(Y);
+                    if (allGlCodes.FindIndex(G => G.GlCode == Y.GlCode) <= -1)
+                        allGlCodes.Add(Y);
                 }
             }
             catch (Exception ex)
             {
                 throw new Exception("All GlCodes Error", ex);
             }
-            return list1;
+            return allGlCodes;
         }
 
         private List<DailyRevenueVSBudget.GlCodes> getGlCodes(
@@ -1616,8 +1616,8 @@ namespace TorteBex.Revenue
             List<DailyRevenueVSBudget.GlCodes> glCodesList = new List<DailyRevenueVSBudget.GlCodes>();
             try
             {
-                string str = " AND T.ProductID IN  (SELECT G.ProductID FROM GarletorGLCodes WITH (NOLOCK) WHERE G.GLAccount IS NOT NULL ) ";
-                string cmdText = "SELECT G.GLAccount, G.GLAccountDescription FROM SdTransactions AS T  LEFT JOIN GarletorGLCodes AS G ON G.ProductID=T.ProductID WHERE T.ProductID IS NOT NULL AND T.ProductID IN (SELECT ProductID FROM GarleTorProducts (NOLOCK) WHERE ProductTypeID IN (SELECT PT.ProductTypeID FROM GarletorProductTypes PT WHERE PT.ProductTypeType=" + 1.ToString() + ")) AND DateEffective >= @PreviousDayEndDate AND DateEffective <= @SelectedDayEndDate AND G.VenueID=" + GarletorCache.ActiveVenue.VenueID.ToString() + str + " GROUP BY G.GLAccount, G.GLAccountDescription  ORDER BY G.GLAccount ASC";
+                string glCodeFilter = " AND T.ProductID IN  (SELECT G.ProductID FROM GarletorGLCodes WITH (NOLOCK) WHERE G.GLAccount IS NOT NULL ) ";
+                string cmdText = "SELECT G.GLAccount, G.GLAccountDescription FROM SdTransactions AS T  LEFT JOIN GarletorGLCodes AS G ON G.ProductID=T.ProductID WHERE T.ProductID IS NOT NULL AND T.ProductID IN (SELECT ProductID FROM GarleTorProducts (NOLOCK) WHERE ProductTypeID IN (SELECT PT.ProductTypeID FROM GarletorProductTypes PT WHERE PT.ProductTypeType=" + 1.ToString() + ")) AND DateEffective >= @PreviousDayEndDate AND DateEffective <= @SelectedDayEndDate AND G.VenueID=" + GarletorCache.ActiveVenue.VenueID.ToString() + glCodeFilter + " GROUP BY G.GLAccount, G.GLAccountDescription  ORDER BY G.GLAccount ASC";
                 List<DBParam> intParams = new List<DBParam>();
                 intParams.Add(new DBParam()
                 {
@@ -1633,10 +1633,10 @@ namespace TorteBex.Revenue
                 });
                 foreach (DataRow row in (InternalDataCollectionBase)HelperClass.GetDataSetTable(HelperClass.GetDataSet2(cmdText, intParams)).Rows)
                 {
-                    DailyRevenueVSBudget.GlCodes glCodes3 = new DailyRevenueVSBudget.GlCodes();
-                    glCodes3.GlCode = Utils.SQLObjectGetString(row[0]);
-                    glCodes3.GLAccountDescription = Utils.SQLObjectGetString(row[1]);
-                    glCodesList.Add(glCodes3);
+                    DailyRevenueVSBudget.GlCodes glCode = new DailyRevenueVSBudget.GlCodes();
+                    glCode.GlCode = Utils.SQLObjectGetString(row[0]);
+                    glCode.GLAccountDescription = Utils.SQLObjectGetString(row[1]);
+                    glCodesList.Add(glCode);
                 }
             }
             catch (Exception ex)
@@ -1662,16 +1662,16 @@ namespace TorteBex.Revenue
                         stringBuilder.Append("'" + dbParam.Value?.ToString() + "'");
                         break;
                     case DbType.Time:
-                        string str = ((DateTime)dbParam.Value).ToString("HH:mm:ss.fff", (IFormatProvider)CultureInfo.InvariantCulture);
-                        stringBuilder.Append("'" + str + "'");
+                        string timeString = ((DateTime)dbParam.Value).ToString("HH:mm:ss.fff", CultureInfo.InvariantCulture);
+                        stringBuilder.Append("'" + timeString + "'");
                         break;
                     case DbType.DateTime:
-                        string dateString1 = ((DateTime)dbParam.Value).ToString("yyyy-MM-dd HH:mm:ss.fff", (IFormatProvider)CultureInfo.InvariantCulture);
-                        stringBuilder.Append("'" + dateString1 + "'");
+                        string dateTimeString = ((DateTime)dbParam.Value).ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture);
+                        stringBuilder.Append("'" + dateTimeString + "'");
                         break;
                     case DbType.Date:
-                        string dateString2 = ((DateTime)dbParam.Value).ToString("yyyy-MM-dd");
-                        stringBuilder.Append("=" + dateString2);
+                        string dateString = ((DateTime)dbParam.Value).ToString("yyyy-MM-dd");
+                        stringBuilder.Append("=" + dateString);
                         break;
                     default:
                         stringBuilder.Append(dbParam.Value);

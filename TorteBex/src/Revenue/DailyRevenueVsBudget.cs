@@ -47,9 +47,7 @@ namespace TorteBex.Revenue
             this.mExcelView = new ClosedXML("Daily Revenue vs Budget by Revenue Centre");
             try
             {
-                int col;
-                this.mRow = col = 1;
-                this.mCol = col;
+                this.mRow = this.mCol = 1;
                 bool vatIncl = pDailyRevenueDetails.VatIncl;
                 bool hasConference = false;
                 if (GarletorCache.ProductTypes != null)
@@ -198,15 +196,15 @@ namespace TorteBex.Revenue
                         Value = (object)new DateTime(selectedDayEnd.CloseDate.Year, 1, 1)
                     });
                     dataSets.Add(HelperClass.GetDataSetStoredProcedure2("DailyRevenue", intParams));
-                    decimal totalOtherAccomToday = System.Convert.ToDecimal(0);
-                    decimal totalOtherAccomMonth = System.Convert.ToDecimal(0);
-                    decimal totalOtherAccomYear = System.Convert.ToDecimal(0);
-                    decimal totalDebtorToday = System.Convert.ToDecimal(0);
-                    decimal totalDebtorMonth = System.Convert.ToDecimal(0);
-                    decimal totalDebtorYear = System.Convert.ToDecimal(0);
-                    decimal totalLevyToday = System.Convert.ToDecimal(0);
-                    decimal totalLevyMonth = System.Convert.ToDecimal(0);
-                    decimal totalLevyYear = System.Convert.ToDecimal(0);
+                    decimal totalOtherAccomToday = 0;
+                    decimal totalOtherAccomMonth = 0;
+                    decimal totalOtherAccomYear = 0;
+                    decimal totalDebtorToday = 0;
+                    decimal totalDebtorMonth = 0;
+                    decimal totalDebtorYear = 0;
+                    decimal totalLevyToday = 0;
+                    decimal totalLevyMonth = 0;
+                    decimal totalLevyYear = 0;
                     if (dataSets != null && dataSets.Count > 0)
                     {
                         this.mCol = 1;
@@ -284,12 +282,12 @@ namespace TorteBex.Revenue
                         ++this.mRow;
                         List<DailyRevenueVSBudget.GlCodes> glCodesVsMealCategory = this.getAllGLCodes(pDailyRevenueDetails.ReconID);
                         int startRow = this.mRow;
-                        decimal revenue = new decimal();
-                        decimal reversals = new decimal();
+                        decimal revenue = 0;
+                        decimal reversals = 0;
                         foreach (DailyRevenueVSBudget.GlCodes glCodes in glCodesVsMealCategory)
                         {
-                            revenue = new decimal();
-                            reversals = new decimal();
+                            revenue = 0;
+                            reversals = 0;
                             if (glCodes.GlCode != "" && glCodes.GlCode != null)
                             {
                                 bool hasGlCodeRow = false;
@@ -440,7 +438,7 @@ namespace TorteBex.Revenue
                                                 this.mExcelView.setCellValue(this.mRow, 1, (object)(glCodes.GlCode + " / " + glCodes.GLAccountDescription));
                                             }
                                             this.mExcelView.setCellFormat(this.mRow, this.mCol, this.mExcelView.getCurrencyFormat());
-                                            this.mExcelView.setCellValue(this.mRow++, this.mCol, (revenue + reversals));
+                                            this.mExcelView.setCellValue(this.mRow++, this.mCol, revenue + reversals);
                                             if (this.mCol == 2)
                                                 totalOtherAccomToday += revenue + reversals;
                                             else if (this.mCol == 3)
@@ -450,7 +448,7 @@ namespace TorteBex.Revenue
                                         }
                                     }
                                 }
-                                if (hasGlCodeRow && revenue <= Decimal.Zero && reversals <= Decimal.Zero)
+                                if (hasGlCodeRow && revenue <= 0 && reversals <= 0)
                                 {
                                     --this.mRow;
                                     this.mExcelView.DeleteRow(this.mRow);
@@ -460,8 +458,8 @@ namespace TorteBex.Revenue
                             }
                         }
                         startRow = this.mRow;
-                        revenue = Convert.ToDecimal(0);
-                        reversals = Convert.ToDecimal(0);
+                        revenue = 0;
+                        reversals = 0;
                         for (int index = 0; index < 3; ++index)
                         {
                             this.mRow = startRow;
@@ -577,7 +575,7 @@ namespace TorteBex.Revenue
                                     if (this.mCol == 2)
                                         this.mExcelView.setCellValue(this.mRow, 1, (object)"< Unspecified GL Code Accom >");
                                     this.mExcelView.setCellFormat(this.mRow, this.mCol, this.mExcelView.getCurrencyFormat());
-                                    this.mExcelView.setCellValue(this.mRow++, this.mCol, (revenue + reversals));
+                                    this.mExcelView.setCellValue(this.mRow++, this.mCol, revenue + reversals);
                                     if (this.mCol == 2)
                                         totalOtherAccomToday += revenue + reversals;
                                     else if (this.mCol == 3)
@@ -660,15 +658,15 @@ namespace TorteBex.Revenue
                         string breakfastCoversQuery = " SELECT SUM(PT.Covers) FROM SdPosTabs PT WHERE PT.PosTabID IN (SELECT T.PosTabID FROM  SdTransactions T WHERE PT.Closed  = " + DatabaseHandler.SQLBoolean(true) + " AND T.SalesReconID IN (SELECT S.SalesReconID FROM SdSalesRecon S WHERE S.SalesReconID >= @PreviousDayEndID AND S.SalesReconID <= @SelectedDayEndID AND S.SalesReconID > 0)  AND T.MealCategoryTimeID IS NOT NULL AND T.MealCategoryTimeID = " + 1.ToString() + ");";
                         string lunchCoversQuery = " SELECT SUM(PT.Covers) FROM SdPosTabs PT WHERE PT.PosTabID IN (SELECT T.PosTabID FROM  SdTransactions T WHERE PT.Closed  = " + DatabaseHandler.SQLBoolean(true) + " AND T.SalesReconID IN (SELECT S.SalesReconID FROM SdSalesRecon S WHERE S.SalesReconID >= @PreviousDayEndID AND S.SalesReconID <= @SelectedDayEndID AND S.SalesReconID > 0)  AND T.MealCategoryTimeID IS NOT NULL AND T.MealCategoryTimeID = " + 2.ToString() + ");";
                         string dinnerCoversQuery = " SELECT SUM(PT.Covers) FROM SdPosTabs PT WHERE PT.PosTabID IN (SELECT T.PosTabID FROM  SdTransactions T WHERE PT.Closed  = " + DatabaseHandler.SQLBoolean(true) + " AND T.SalesReconID IN (SELECT S.SalesReconID FROM SdSalesRecon S WHERE S.SalesReconID >= @PreviousDayEndID AND S.SalesReconID <= @SelectedDayEndID AND S.SalesReconID > 0)  AND T.MealCategoryTimeID IS NOT NULL AND T.MealCategoryTimeID = " + 3.ToString() + ");";
-                        decimal dinnerCoversMonth = new decimal();
-                        decimal dinnerCoversToday = new decimal();
-                        decimal breakfastCoversYear = new decimal();
-                        decimal breakfastCoversMonth = new decimal();
-                        decimal breakfastCoversToday = new decimal();
-                        decimal lunchCoversYear = new decimal();
-                        decimal lunchCoversMonth = new decimal();
-                        decimal lunchCoversToday = new decimal();
-                        decimal dinnerCoversYear = new decimal();
+                        decimal dinnerCoversMonth = 0;
+                        decimal dinnerCoversToday = 0;
+                        decimal breakfastCoversYear = 0;
+                        decimal breakfastCoversMonth = 0;
+                        decimal breakfastCoversToday = 0;
+                        decimal lunchCoversYear = 0;
+                        decimal lunchCoversMonth = 0;
+                        decimal lunchCoversToday = 0;
+                        decimal dinnerCoversYear = 0;
                         List<DataSet> dataSetList = new List<DataSet>();
                         List<DBParam> coverParams = new List<DBParam>();
                         coverParams.Add(new DBParam()
@@ -847,9 +845,9 @@ namespace TorteBex.Revenue
                             this.mExcelView.setCellValue(this.mRow, 3, dinnerCoversMonth);
                             this.mExcelView.setCellValue(this.mRow, 4, dinnerCoversYear);
                             ++this.mRow;
-                            decimal totalPOSProdToday = new decimal();
-                            decimal totalPOSProdMonth = new decimal();
-                            decimal totalPOSProdYear = new decimal();
+                            decimal totalPOSProdToday = 0;
+                            decimal totalPOSProdMonth = 0;
+                            decimal totalPOSProdYear = 0;
                             if (pDailyRevenueDetails.SplitGL)
                             {
                                 List<DailyRevenueVSBudget.MealCategory> mealCategoryList = new List<DailyRevenueVSBudget.MealCategory>();
@@ -946,9 +944,9 @@ namespace TorteBex.Revenue
                                         this.mExcelView.setCellValue(this.mRow, 1, (object)mealCategory.GlCode);
                                         this.mExcelView.setCellColor(this.mRow, 1, Color.FromArgb(201, 223, 236));
                                         ++this.mRow;
-                                        decimal breakfastToday = new decimal();
-                                        decimal breakfastMonth = new decimal();
-                                        decimal breakfastYear = new decimal();
+                                        decimal breakfastToday = 0;
+                                        decimal breakfastMonth = 0;
+                                        decimal breakfastYear = 0;
                                         foreach (DailyRevenueVSBudget.MealCategory item in sortedMealCategories)
                                         {
                                             if (mealCategory.GlCode == item.GlCode && item.MealCatID == 1)
@@ -969,9 +967,9 @@ namespace TorteBex.Revenue
                                         totalPOSProdMonth += breakfastMonth;
                                         totalPOSProdYear += breakfastYear;
                                         ++this.mRow;
-                                        decimal lunchToday = new decimal();
-                                        decimal lunchMonth = new decimal();
-                                        decimal lunchYear = new decimal();
+                                        decimal lunchToday = 0;
+                                        decimal lunchMonth = 0;
+                                        decimal lunchYear = 0;
                                         foreach (DailyRevenueVSBudget.MealCategory item in sortedMealCategories)
                                         {
                                             if (mealCategory.GlCode == item.GlCode && item.MealCatID == 2)
@@ -992,9 +990,9 @@ namespace TorteBex.Revenue
                                         totalPOSProdMonth += lunchMonth;
                                         totalPOSProdYear += lunchYear;
                                         ++this.mRow;
-                                        decimal dinnerToday = new decimal();
-                                        decimal dinnerMonth = new decimal();
-                                        decimal dinnerYear = new decimal();
+                                        decimal dinnerToday = 0;
+                                        decimal dinnerMonth = 0;
+                                        decimal dinnerYear = 0;
                                         foreach (DailyRevenueVSBudget.MealCategory item in sortedMealCategories)
                                         {
                                             if (mealCategory.GlCode == item.GlCode && item.MealCatID == 3)
@@ -1015,9 +1013,9 @@ namespace TorteBex.Revenue
                                         totalPOSProdMonth += dinnerMonth;
                                         totalPOSProdYear += dinnerYear;
                                         ++this.mRow;
-                                        decimal unspecifiedToday = new decimal();
-                                        decimal unspecifiedMonth = new decimal();
-                                        decimal unspecifiedYear = new decimal();
+                                        decimal unspecifiedToday = 0;
+                                        decimal unspecifiedMonth = 0;
+                                        decimal unspecifiedYear = 0;
                                         foreach (DailyRevenueVSBudget.MealCategory item in sortedMealCategories)
                                         {
                                             if (mealCategory.GlCode == item.GlCode && item.MealCatID <= 0)
@@ -1027,7 +1025,7 @@ namespace TorteBex.Revenue
                                                 unspecifiedYear += item.GlTotalCol4;
                                             }
                                         }
-                                        if (unspecifiedToday + unspecifiedMonth + unspecifiedYear != Decimal.Zero)
+                                        if (unspecifiedToday + unspecifiedMonth + unspecifiedYear != 0)
                                         {
                                             this.mExcelView.setCellValue(this.mRow, 1, (object)"< Unspecified Meal Category >");
                                             this.mExcelView.setCellFormat(this.mRow, 2, this.mExcelView.getCurrencyFormat());
@@ -1188,9 +1186,9 @@ namespace TorteBex.Revenue
                                 bool hasLevies = false;
                                 for (int index = 0; index < GarletorCache.Levies.Count; ++index)
                                 {
-                                    decimal levyToday = new decimal();
-                                    decimal levyMonth = new decimal();
-                                    decimal levyYear = new decimal();
+                                    decimal levyToday = 0;
+                                    decimal levyMonth = 0;
+                                    decimal levyYear = 0;
                                     int mLevyId = GarletorCache.Levies[index].mLevyID;
                                     foreach (DataRow todayRow in dataSets[0].Tables[1].Rows)
                                     {
@@ -1219,7 +1217,7 @@ namespace TorteBex.Revenue
                                             break;
                                         }
                                     }
-                                    if (levyToday + levyMonth + levyYear != Decimal.Zero)
+                                    if (levyToday + levyMonth + levyYear != 0)
                                     {
                                         if (!hasLevies)
                                         {
@@ -1257,10 +1255,9 @@ namespace TorteBex.Revenue
                                     ++this.mRow;
                                 }
                             }
-                            int mRow = this.mRow;
                             DailyRevenueVSBudget.reportInfo reportInfo = new DailyRevenueVSBudget.reportInfo();
                             reportInfo.Col = 2;
-                            reportInfo.TotalsStart = mRow;
+                            reportInfo.TotalsStart = this.mRow;
                             reportInfo.HasConference = hasConference;
                             reportInfo.AfterOtherAccomRow = totalAccomRow;
                             reportInfo.Data = dataSets[0].Tables[0].Rows[0];
@@ -1302,10 +1299,10 @@ namespace TorteBex.Revenue
         {
             this.mRow = 3;
             this.mCol = pReportInfo.Col;
-            decimal totalAccom = new decimal();
-            decimal totalHourly = new decimal();
-            decimal totalConference = new decimal();
-            decimal grandTotal = new decimal();
+            decimal totalAccom = 0;
+            decimal totalHourly = 0;
+            decimal totalConference = 0;
+            decimal grandTotal = 0;
             this.mExcelView.setCellValue(this.mRow, this.mCol, (object)Utils.SQLGetObjectZeroId(pReportInfo.Data[0]));
             ++this.mRow;
             decimal accomRevenue = Utils.SQLObjectGetDecimal(pReportInfo.Data[1]);
@@ -1318,7 +1315,7 @@ namespace TorteBex.Revenue
             {
                 case 2:
                     this.mExcelView.setCellFormat(this.mRow, this.mCol, this.mExcelView.getCurrencyFormat());
-                    this.mExcelView.setCellValue(this.mRow, this.mCol, (accomBudget / (decimal)pReportInfo.DaysInMonth));
+                    this.mExcelView.setCellValue(this.mRow, this.mCol, accomBudget / pReportInfo.DaysInMonth);
                     ++this.mRow;
                     ++this.mRow;
                     break;
@@ -1327,16 +1324,16 @@ namespace TorteBex.Revenue
                     this.mExcelView.setCellValue(this.mRow, this.mCol, accomBudget);
                     ++this.mRow;
                     this.mExcelView.setCellFormat(this.mRow, this.mCol, this.mExcelView.getCurrencyFormat());
-                    this.mExcelView.setCellValue(this.mRow, this.mCol, (accomRevenue - accomBudget));
+                    this.mExcelView.setCellValue(this.mRow, this.mCol, accomRevenue - accomBudget);
                     ++this.mRow;
                     break;
                 case 4:
-                    decimal accomYearBudget = accomBudget * new decimal(12);
+                    decimal accomYearBudget = accomBudget * 12;
                     this.mExcelView.setCellFormat(this.mRow, this.mCol, this.mExcelView.getCurrencyFormat());
                     this.mExcelView.setCellValue(this.mRow, this.mCol, accomYearBudget);
                     ++this.mRow;
                     this.mExcelView.setCellFormat(this.mRow, this.mCol, this.mExcelView.getCurrencyFormat());
-                    this.mExcelView.setCellValue(this.mRow, this.mCol, (accomRevenue - accomYearBudget));
+                    this.mExcelView.setCellValue(this.mRow, this.mCol, accomRevenue - accomYearBudget);
                     ++this.mRow;
                     break;
             }
@@ -1425,7 +1422,7 @@ namespace TorteBex.Revenue
                 {
                     case 2:
                         this.mExcelView.setCellFormat(this.mRow, this.mCol, this.mExcelView.getCurrencyFormat());
-                        this.mExcelView.setCellValue(this.mRow, this.mCol, (confBudget / (decimal)pReportInfo.DaysInMonth));
+                        this.mExcelView.setCellValue(this.mRow, this.mCol, confBudget / pReportInfo.DaysInMonth);
                         ++this.mRow;
                         ++this.mRow;
                         break;
@@ -1434,16 +1431,16 @@ namespace TorteBex.Revenue
                         this.mExcelView.setCellValue(this.mRow, this.mCol, confBudget);
                         ++this.mRow;
                         this.mExcelView.setCellFormat(this.mRow, this.mCol, this.mExcelView.getCurrencyFormat());
-                        this.mExcelView.setCellValue(this.mRow, this.mCol, (venueHire - confBudget));
+                        this.mExcelView.setCellValue(this.mRow, this.mCol, venueHire - confBudget);
                         ++this.mRow;
                         break;
                     case 4:
-                        decimal confYearBudget = confBudget * new decimal(12);
+                        decimal confYearBudget = confBudget * 12;
                         this.mExcelView.setCellFormat(this.mRow, this.mCol, this.mExcelView.getCurrencyFormat());
                         this.mExcelView.setCellValue(this.mRow, this.mCol, confYearBudget);
                         ++this.mRow;
                         this.mExcelView.setCellFormat(this.mRow, this.mCol, this.mExcelView.getCurrencyFormat());
-                        this.mExcelView.setCellValue(this.mRow, this.mCol, (venueHire - confYearBudget));
+                        this.mExcelView.setCellValue(this.mRow, this.mCol, venueHire - confYearBudget);
                         ++this.mRow;
                         break;
                 }
@@ -1488,7 +1485,7 @@ namespace TorteBex.Revenue
                 this.mExcelView.setCellColor(this.mRow, 1, Color.FromArgb(207, 236, 236));
             }
             this.mExcelView.setCellFormat(this.mRow, this.mCol, this.mExcelView.getCurrencyFormat());
-            this.mExcelView.setCellValue(this.mRow, this.mCol, (grandTotal + pReportInfo.TotalLevy));
+            this.mExcelView.setCellValue(this.mRow, this.mCol, grandTotal + pReportInfo.TotalLevy);
             this.mExcelView.setCellColor(this.mRow, this.mCol, Color.FromArgb(207, 236, 236));
             ++this.mRow;
         }
@@ -1587,15 +1584,13 @@ namespace TorteBex.Revenue
                 allGlCodes = this.getGlCodes(pActiveDayEndID, DailyRevenueVSBudget.TimeFrameEnum.Day).GroupBy(x => x.GlCode).Select(x => x.First()).ToList();
                 foreach (DailyRevenueVSBudget.GlCodes glCodes in this.getGlCodes(pActiveDayEndID, DailyRevenueVSBudget.TimeFrameEnum.Month))
                 {
-                    DailyRevenueVSBudget.GlCodes M = glCodes;
-                    if (allGlCodes.FindIndex(G => G.GlCode == M.GlCode) <= -1)
-                        allGlCodes.Add(M);
+                    if (allGlCodes.FindIndex(G => G.GlCode == glCodes.GlCode) <= -1)
+                        allGlCodes.Add(glCodes);
                 }
                 foreach (DailyRevenueVSBudget.GlCodes glCodes in this.getGlCodes(pActiveDayEndID, DailyRevenueVSBudget.TimeFrameEnum.Year))
                 {
-                    DailyRevenueVSBudget.GlCodes Y = glCodes;
-                    if (allGlCodes.FindIndex(G => G.GlCode == Y.GlCode) <= -1)
-                        allGlCodes.Add(Y);
+                    if (allGlCodes.FindIndex(G => G.GlCode == glCodes.GlCode) <= -1)
+                        allGlCodes.Add(glCodes);
                 }
             }
             catch (Exception ex)
@@ -1631,7 +1626,7 @@ namespace TorteBex.Revenue
                     DBType = DbType.DateTime,
                     Value = (object)previousDayEnd.CloseDate
                 });
-                foreach (DataRow row in (InternalDataCollectionBase)HelperClass.GetDataSetTable(HelperClass.GetDataSet2(cmdText, intParams)).Rows)
+                foreach (DataRow row in HelperClass.GetDataSetTable(HelperClass.GetDataSet2(cmdText, intParams)).Rows)
                 {
                     DailyRevenueVSBudget.GlCodes glCode = new DailyRevenueVSBudget.GlCodes();
                     glCode.GlCode = Utils.SQLObjectGetString(row[0]);
@@ -1649,9 +1644,8 @@ namespace TorteBex.Revenue
         private static string getSQLParamString(List<DBParam> pParameters)
         {
             StringBuilder stringBuilder = new StringBuilder();
-            foreach (DBParam pParameter in pParameters)
+            foreach (DBParam dbParam in pParameters)
             {
-                DBParam dbParam = pParameter;
                 stringBuilder.Append("DECLARE " + dbParam.Name);
                 stringBuilder.Append(" AS " + dbParam.DBType.ToString());
                 stringBuilder.Append(" SET " + dbParam.Name);

@@ -15,7 +15,7 @@ using TorteBex.ReportConverter;
 
 namespace Example
 {
-    //one command a job: mono Example.exe COMMAND ARGUMENTS
+    //one command a report or export: mono Example.exe COMMAND ARGUMENTS
     class Program
     {
         static int Main(string[] pArgs)

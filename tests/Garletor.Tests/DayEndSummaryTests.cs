@@ -68,7 +68,7 @@ namespace Garletor.Tests
         }
         #endregion
 
-        #region Jobs
+        #region Summary and posting lines
         [Fact]
         public void AccountingSummaryExportPrintReport_PrintsTheDayEnd()
         {
